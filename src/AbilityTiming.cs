@@ -1,0 +1,13 @@
+namespace Handelabra.AeonsEnd.Engine
+{
+	/// <summary>
+	/// When an ability may be used.
+	/// </summary>
+	public enum AbilityTiming
+	{
+		MainPhase,
+		TurnOrderCardDrawn,
+		NemesisDrawPhase,
+		AnyMainPhase
+	}
+}

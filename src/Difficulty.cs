@@ -1,0 +1,13 @@
+namespace Handelabra.AeonsEnd.Engine
+{
+	/// <summary>
+	/// Game difficulty settings.
+	/// </summary>
+	public enum Difficulty
+	{
+		Beginner,
+		Standard,
+		Expert,
+		Extinction
+	}
+}

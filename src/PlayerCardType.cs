@@ -1,0 +1,12 @@
+namespace Handelabra.AeonsEnd.Engine
+{
+	/// <summary>
+	/// Kinds of player card.
+	/// </summary>
+	public enum PlayerCardType
+	{
+		Gem,
+		Spell,
+		Relic
+	}
+}
