@@ -10,6 +10,7 @@ namespace Handelabra.AeonsEnd.Engine
 		FinishedUsingAbilities,
 		FinishedDiscardingPlayerCards,
 		FinishedDestroyingCards,
-		FinishedSpendingCharges
+		FinishedSpendingCharges,
+		NightPhase
 	}
 }

@@ -7,6 +7,7 @@ namespace Handelabra.AeonsEnd.Engine
 	{
 		Beginner,
 		Standard,
+		Veteran,
 		Expert,
 		Extinction
 	}

@@ -27,5 +27,7 @@ namespace Handelabra.AeonsEnd.Engine
 		MoveCardToTopOfDeck,
 		MoveCardToBottomOfDeck,
 		NemesisUnique,
+		CastSpell,
+		PowerActivated,
 	}
 }

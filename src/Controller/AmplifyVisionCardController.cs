@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Handelabra.AeonsEnd.Engine.Interfaces;
 using Handelabra.AeonsEnd.Engine.Model;
-using Assets;
-using UnityEngine;
 using System.Collections;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

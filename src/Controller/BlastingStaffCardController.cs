@@ -2,9 +2,6 @@ using Handelabra.AeonsEnd.Engine.Model;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
-using Assets;
-using Handelabra.AeonsEnd.Engine.Interfaces;
 
 namespace Handelabra.AeonsEnd.Engine.Controller
 {

@@ -1,7 +1,5 @@
 using Handelabra.AeonsEnd.Engine.Controller;
-using Handelabra.AeonsEnd.Engine.GameFlow;
 using Handelabra.AeonsEnd.Engine.Model;
-using Handelabra.AeonsEnd.Engine.View;
 using System.Collections;
 using System.Collections.Generic;
 

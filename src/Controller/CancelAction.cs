@@ -1,4 +1,3 @@
-using Handelabra.AeonsEnd.Engine.Journal;
 
 namespace Handelabra.AeonsEnd.Engine.Controller
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Handelabra.AeonsEnd.Engine.Journal;
 using Handelabra.AeonsEnd.Engine.Model;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

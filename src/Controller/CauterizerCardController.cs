@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Handelabra;
-using Handelabra.Sentinels.Engine.Model;
 using Handelabra.AeonsEnd.Engine.Model;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

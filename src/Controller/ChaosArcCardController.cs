@@ -1,11 +1,8 @@
-using Assets;
 using Handelabra.AeonsEnd.Engine.Model;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
-using Handelabra.AeonsEnd.Engine.Interfaces;
 
 namespace Handelabra.AeonsEnd.Engine.Controller
 {

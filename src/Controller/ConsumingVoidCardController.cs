@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Handelabra.AeonsEnd.Engine.Model;
-using Handelabra.AeonsEnd.Engine.Interfaces;
-using Assets;
-using UnityEngine;
 using System.Collections;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

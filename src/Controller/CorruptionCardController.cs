@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Handelabra.AeonsEnd.Engine.Dto;
 using Handelabra;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

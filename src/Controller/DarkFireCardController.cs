@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Handelabra.AeonsEnd.Engine.Interfaces;
 using Handelabra.AeonsEnd.Engine.Model;
 using System.Collections;
-using Assets;
-using UnityEngine;
 
 namespace Handelabra.AeonsEnd.Engine.Controller
 {

@@ -1,4 +1,3 @@
-using Handelabra.AeonsEnd.Engine.Journal;
 using System.Collections.Generic;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

@@ -1,5 +1,4 @@
 using Handelabra.AeonsEnd.Engine.Model;
-using Handelabra.AeonsEnd.Engine.View;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

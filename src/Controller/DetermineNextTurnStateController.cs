@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Handelabra.AeonsEnd;
-using Handelabra.AeonsEnd.Dialogs;
-using Handelabra.AeonsEnd.Unity;
 using Handelabra.AeonsEnd.Engine.Model;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

@@ -1,4 +1,3 @@
-using Handelabra.AeonsEnd.Engine.Journal;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

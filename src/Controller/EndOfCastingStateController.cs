@@ -1,6 +1,4 @@
 using Handelabra.AeonsEnd;
-using Handelabra.AeonsEnd.Dialogs;
-using Handelabra.AeonsEnd.Unity;
 using Handelabra.AeonsEnd.Engine.Model;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

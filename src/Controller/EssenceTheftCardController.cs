@@ -1,5 +1,4 @@
 using Handelabra.AeonsEnd.Engine.Controller;
-using Handelabra.AeonsEnd.Engine.GameFlow;
 using Handelabra.AeonsEnd.Engine.Model;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,4 @@
-using Handelabra.AeonsEnd.Engine.Interfaces;
 using Handelabra.AeonsEnd.Engine.Model;
-using Assets;
-using UnityEngine;
 
 namespace Handelabra.AeonsEnd.Engine.Controller
 {

@@ -1,9 +1,7 @@
-using Handelabra.AeonsEnd.Engine.Interfaces;
 using Handelabra.AeonsEnd.Engine.Model;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 
 namespace Handelabra.AeonsEnd.Engine.Controller
 {

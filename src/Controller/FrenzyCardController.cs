@@ -4,7 +4,6 @@ using System.Linq;
 
 using Handelabra.AeonsEnd.Engine;
 using Handelabra.AeonsEnd.Engine.Controller;
-using Handelabra.AeonsEnd.Actions;
 using Handelabra.AeonsEnd.Engine.Model;
 
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Handelabra.AeonsEnd.Engine.Extensions;
 using Handelabra.AeonsEnd.Engine.Model;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Handelabra.AeonsEnd;
-using Handelabra.AeonsEnd.Dialogs;
-using Handelabra.AeonsEnd.Unity;
 using Handelabra.AeonsEnd.Engine.Model;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

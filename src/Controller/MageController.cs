@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Handelabra.AeonsEnd.Engine.Model;
-using Handelabra.RPGVision.Engine.Model;
 
 namespace Handelabra.AeonsEnd.Engine.Controller
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Handelabra.AeonsEnd.Engine.Model;
-using Handelabra.RPGVision.Engine.Model;
 
 namespace Handelabra.AeonsEnd.Engine.Controller
 {

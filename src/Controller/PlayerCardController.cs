@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Handelabra;
 using Handelabra.AeonsEnd.Engine.Model;
-using Handelabra.AeonsEnd.Engine.UI;
 
 namespace Handelabra.AeonsEnd.Engine.Controller
 {

@@ -1,6 +1,5 @@
 using Handelabra.AeonsEnd.Engine;
 using Handelabra.AeonsEnd.Engine.Controller;
-using Handelabra.AeonsEnd.Actions;
 using Handelabra.AeonsEnd.Engine.Model;
 
 

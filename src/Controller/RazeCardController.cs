@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Handelabra.AeonsEnd.Engine;
 using Handelabra.AeonsEnd.Engine.Controller;
-using Handelabra.AeonsEnd.Actions;
 using Handelabra.AeonsEnd.Engine.Model;
 
 

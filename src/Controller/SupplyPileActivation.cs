@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Handelabra.AeonsEnd.Engine.Overlay;
 using System.Linq;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Handelabra.AeonsEnd.Engine.Model;
-using Handelabra.AeonsEnd.Engine.View;
 using Handelabra.AeonsEnd.Engine.Controller;
 
 namespace Handelabra.AeonsEnd.Engine.Controller

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Handelabra.AeonsEnd.Engine.Model.Definitions;
-using Handelabra.AeonsEnd.Engine.Model.Details;
 using System.Collections.Generic;
 
 namespace Handelabra.AeonsEnd.Engine.Model
