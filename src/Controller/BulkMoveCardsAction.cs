@@ -80,7 +80,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                         }
                         else
                         {
-                            IEnumerator playCardCoroutine = this.GameController.ActivatePlayCard(this, p, optional:false);
+                            IEnumerator playCardCoroutine = this.GameController.ActivatePlayCards(this, p.ToEnumerable(), false, isOptional: false);
                             this.GameController.ExhaustCoroutine(playCardCoroutine);
                             yield return this.GameController.StartCoroutine(playCardCoroutine);
                         }

@@ -57,7 +57,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 if (spellToDeactivate != null)
                     GameController.Deactivate(this, spellToDeactivate.ToEnumerable());
 
-                GameAction ga = GameController.MoveCard( this, this.SpellBeingCast, this.SpellBeingCast.OwnerTurnTakerController.Discard, moveCardReason: MoveCardReason.CastSpell );
+                GameAction ga = GameController.MoveCard( this, this.SpellBeingCast, this.SpellBeingCast.OwnerTurnTakerController.Discard, reason: MoveCardReason.CastSpell );
 				actionRoutine = GameController.DoAction( ga );
 
 				GameController.ExhaustCoroutine( actionRoutine );

@@ -29,7 +29,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             if (CardBeingDestroyed.Card != null)
             {
-                GameAction ga = GameController.MoveCard(this, CardBeingDestroyed, DestroyDestination, moveCardReason: MoveCardReason.DestroyCard, toPosition: DestroyDestinationIndex);
+                GameAction ga = GameController.MoveCard(this, CardBeingDestroyed, DestroyDestination, reason: MoveCardReason.DestroyCard, index: DestroyDestinationIndex);
                 IEnumerator doActionRoutine = GameController.DoAction(ga);
                 GameController.ExhaustCoroutine(doActionRoutine);
                 yield return GameController.StartCoroutine(doActionRoutine);

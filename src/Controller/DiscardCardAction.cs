@@ -31,7 +31,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		{
 			if ( CardBeingDiscarded.Card != null )
 			{
-                GameAction ga = GameController.MoveCard( this, CardBeingDiscarded, DiscardToLocation, moveCardReason: MoveCardReason.DiscardPlayerCard );
+                GameAction ga = GameController.MoveCard( this, CardBeingDiscarded, DiscardToLocation, reason: MoveCardReason.DiscardPlayerCard );
 				IEnumerator doActionRoutine = GameController.DoAction( ga );
 				GameController.ExhaustCoroutine( doActionRoutine );
 				yield return GameController.StartCoroutine( doActionRoutine );

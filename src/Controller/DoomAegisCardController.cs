@@ -50,8 +50,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                                                                           4,
                                                                           dt => magesWithMostCharges.Contains(dt),
                                                                           SelectTargetReason.PlayerToSufferDamage,
-                                                                          storedResults,
-                                                                          allowAutoDecide: true);
+                                                                          storedResults);
             this.GameController.ExhaustCoroutine(coroutine);
             yield return this.GameController.StartCoroutine(coroutine);
 

@@ -32,7 +32,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         public override IEnumerator DoActionUsingCoroutines()
         {
-            GameAction ga = GameController.BulkMoveCards(this, this.CardsBeingDrawn, this.MageDrawingCards.Hand, moveCardReason: MoveCardReason.DrawCard);
+            GameAction ga = GameController.BulkMoveCards(this, this.CardsBeingDrawn, this.MageDrawingCards.Hand, reason: MoveCardReason.DrawCard);
             IEnumerator doActionRoutine = GameController.DoAction(ga);
             GameController.ExhaustCoroutine(doActionRoutine);
             yield return GameController.StartCoroutine(doActionRoutine);

@@ -24,7 +24,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             // false asks for the least. Mages tied at the lowest life all stay choosable.
             var viableMages = this.GameController.GetMageWithMostOrLeast(TurnTakerWithMostReason.CurrentLife, false);
 
-            var routine = this.GameController.SelectTargetAndDealDamage(this, this.NemesisController, 2, targetCanDealDamage: (DamageTargetController t) => viableMages.Any((MageController m) => m == t));
+            var routine = this.GameController.SelectTargetAndDealDamage(this, this.NemesisController, 2, targetCriteria: (DamageTargetController t) => viableMages.Any((MageController m) => m == t));
             this.GameController.ExhaustCoroutine(routine);
             yield return this.GameController.StartCoroutine(routine);
         }

@@ -25,7 +25,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			// true asks for the most. When mages tie, all of them stay choosable.
 			var viableMages = this.GameController.GetMageWithMostOrLeast(TurnTakerWithMostReason.OpenedBreaches, true);
 
-			var routine = this.GameController.SelectTargetAndDealDamage(this,this.NemesisController,3,targetCanDealDamage: (DamageTargetController t) => viableMages.Any((MageController m)=>m == t));
+			var routine = this.GameController.SelectTargetAndDealDamage(this,this.NemesisController,3,targetCriteria: (DamageTargetController t) => viableMages.Any((MageController m)=>m == t));
 			this.GameController.ExhaustCoroutine(routine);
 			yield return this.GameController.StartCoroutine(routine);
 		}

@@ -61,7 +61,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 }
                 else
                 {
-                    GameAction ga = GameController.MoveCard(SourceController, CardToGain, Destination, moveCardReason: MoveCardReason.GainCard);
+                    GameAction ga = GameController.MoveCard(SourceController, CardToGain, Destination, reason: MoveCardReason.GainCard);
                     IEnumerator doActionRoutine = GameController.DoAction(ga);
                     GameController.ExhaustCoroutine(doActionRoutine);
                     yield return GameController.StartCoroutine(doActionRoutine);

@@ -1935,7 +1935,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// target. Otherwise the first candidate is hit without a choice. With no candidates
         /// nothing happens.
         /// </summary>
-        public IEnumerator SelectTargetAndDealDamage(BaseController source, IDamageSource damageSource, int damageAmount, Func<DamageTargetController, bool> targetCriteria, SelectTargetReason reason,  List<SelectTargetActivation> storedResultsSelectTarget = null, List<DealDamageAction> storedResultsDealDamage = null, List<BreachController> sourceBreachControllers = null, bool evenIfNoDamage = false, bool isOptional = false, DealDamageAction originalDamageAction = null)
+        public IEnumerator SelectTargetAndDealDamage(BaseController source, IDamageSource damageSource, int damageAmount, Func<DamageTargetController, bool> targetCriteria, SelectTargetReason reason = SelectTargetReason.PlayerToSufferDamage,  List<SelectTargetActivation> storedResultsSelectTarget = null, List<DealDamageAction> storedResultsDealDamage = null, List<BreachController> sourceBreachControllers = null, bool evenIfNoDamage = false, bool isOptional = false, DealDamageAction originalDamageAction = null)
         {
             if (storedResultsSelectTarget == null)
             {
@@ -2225,7 +2225,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             Log.Warning("Attempted to prep a non-spell card to a breach");
             return null;
         }
-        public GameAction AdjustCharges(BaseController source, MageController mageToCharge, int amount, bool isLosing)
+        public GameAction AdjustCharges(BaseController source, MageController mageToCharge, int amount, bool isLosing = false)
         {
             return new AdjustChargesAction(this, source, mageToCharge, amount, isLosing);
         }

@@ -53,7 +53,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			}
 
 			// This runs whether or not a gem was devoured.
-			var routine2 = this.GameController.SelectTargetAndDealDamage(this,this, 2, targetCanDealDamage: (DamageTargetController dtc) => dtc.IsMage);
+			var routine2 = this.GameController.SelectTargetAndDealDamage(this,this, 2, targetCriteria: (DamageTargetController dtc) => dtc.IsMage);
 			this.GameController.ExhaustCoroutine(routine2);
 			yield return this.GameController.StartCoroutine(routine2);
 		}

@@ -22,7 +22,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		{
 			// The charge goes to the damaged mage, the one the trigger matched.
 			MageController mageController = dd.DamageTarget as MageController;
-			GameAction adjustCharges = this.GameController.AdjustCharges(this, mageController, 1, false, null);
+			GameAction adjustCharges = this.GameController.AdjustCharges(this, mageController, 1, false);
 			IEnumerator adjust = this.GameController.DoAction(adjustCharges, true, true);
 			this.GameController.ExhaustCoroutine(adjust);
 			yield return this.GameController.StartCoroutine(adjust);

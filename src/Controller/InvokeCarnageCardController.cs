@@ -46,7 +46,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			// One more than the token count. For example, 3 tokens deal 4 damage and 0 tokens
 			// still deal 1.
 			var numDamage = 1 + this.NemesisController.Tokens;
-			routine = this.GameController.SelectTargetAndDealDamage(this, this, numDamage, targetCanDealDamage: (DamageTargetController dt) => dt.IsMage);
+			routine = this.GameController.SelectTargetAndDealDamage(this, this, numDamage, targetCriteria: (DamageTargetController dt) => dt.IsMage);
 			this.GameController.ExhaustCoroutine(routine);
 			yield return this.GameController.StartCoroutine(routine);
 

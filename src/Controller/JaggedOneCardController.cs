@@ -18,12 +18,12 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// </summary>
         public override IEnumerator PersistentEffect()
         {
-            GameAction action = base.GameController.Unleash(this, false, null);
+            GameAction action = base.GameController.Unleash(this);
             IEnumerator coroutine = base.GameController.DoAction(action);
             base.GameController.ExhaustCoroutine(coroutine);
             yield return base.GameController.StartCoroutine(coroutine);
 
-            action = base.GameController.Unleash(this, false, null);
+            action = base.GameController.Unleash(this);
             coroutine = base.GameController.DoAction(action);
             base.GameController.ExhaustCoroutine(coroutine);
             yield return base.GameController.StartCoroutine(coroutine);

@@ -24,7 +24,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		public override IEnumerator OnGainResponse(GainCardAction gc)
 		{
 			// The charge goes to the mage who gained the card, which is not necessarily the owner.
-			GameAction adjustCharges = this.GameController.AdjustCharges(this, gc.MageGainingCard, 1, false, null);
+			GameAction adjustCharges = this.GameController.AdjustCharges(this, gc.MageGainingCard, 1, false);
 			IEnumerator adjust = this.GameController.DoAction(adjustCharges, true, true);
 			this.GameController.ExhaustCoroutine(adjust);
 			yield return this.GameController.StartCoroutine(adjust);

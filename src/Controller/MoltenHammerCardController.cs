@@ -14,7 +14,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		public override IEnumerator Play()
 		{
 			// The owner gains 1 charge before any card is chosen for destruction.
-			GameAction adjustCharges = this.GameController.AdjustCharges(this, this.OwnerMageController, 1, false, null);
+			GameAction adjustCharges = this.GameController.AdjustCharges(this, this.OwnerMageController, 1, false);
 			IEnumerator adjust = this.GameController.DoAction(adjustCharges, true, true);
 			this.GameController.ExhaustCoroutine(adjust);
 			yield return this.GameController.StartCoroutine(adjust);
@@ -26,7 +26,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 													 select cc;
 			// Candidates are the owner's hand plus those tops. Union drops any duplicates.
 			IEnumerable<CardController> cardsToConsider = this.OwnerMageController.Hand.CardControllers.Union(enumerable);
-			adjust = this.GameController.ActivateDestroyCards(this, cardsToConsider, this.DecisionMakers, null, true, true, new int?(1), null);
+			adjust = this.GameController.ActivateDestroyCards(this, cardsToConsider, this.DecisionMakers, null, true, true, new int?(1));
 			this.GameController.ExhaustCoroutine(adjust);
 			yield return this.GameController.StartCoroutine(adjust);
 			yield break;

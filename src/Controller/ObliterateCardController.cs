@@ -15,12 +15,12 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         public override IEnumerator Play()
         {
             IEnumerator coroutine;
-            GameAction action = base.GameController.Unleash(this, false, null);
+            GameAction action = base.GameController.Unleash(this);
             coroutine = base.GameController.DoAction(action);
             base.GameController.ExhaustCoroutine(coroutine);
             yield return base.GameController.StartCoroutine(coroutine);
 
-            action = base.GameController.Unleash(this, false, null);
+            action = base.GameController.Unleash(this);
             coroutine = base.GameController.DoAction(action);
             base.GameController.ExhaustCoroutine(coroutine);
             yield return base.GameController.StartCoroutine(coroutine);

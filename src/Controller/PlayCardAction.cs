@@ -40,7 +40,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         public override IEnumerator DoActionUsingCoroutines()
         {
-            GameAction action = GameController.MoveCard(this, CardBeingPlayed, PlayLocation, moveCardReason: MoveCardReason.PlayCard);
+            GameAction action = GameController.MoveCard(this, CardBeingPlayed, PlayLocation, reason: MoveCardReason.PlayCard);
             IEnumerator coroutine = GameController.DoAction(action, true, true);
             GameController.ExhaustCoroutine(coroutine);
             yield return GameController.StartCoroutine(coroutine);
@@ -71,7 +71,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 // after attack, discard card, no matter where it is
                 if (CardBeingPlayed.IsNemesisCard && CardBeingPlayed.ToNemesisCard().IsAttack)
                 {
-                    GameAction discardPlayedCardAction = GameController.MoveCard(this, CardBeingPlayed, CardBeingPlayed.OwnerTurnTakerController.Discard, moveCardReason: MoveCardReason.DiscardPlayedAttackCard);
+                    GameAction discardPlayedCardAction = GameController.MoveCard(this, CardBeingPlayed, CardBeingPlayed.OwnerTurnTakerController.Discard, reason: MoveCardReason.DiscardPlayedAttackCard);
                     coroutine = GameController.DoAction(discardPlayedCardAction, true, true);
                     GameController.ExhaustCoroutine(coroutine);
                     yield return GameController.StartCoroutine(coroutine);

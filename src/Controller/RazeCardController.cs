@@ -26,7 +26,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
             // Only mages can be chosen, and this step runs after the Gravehold damage has
             // resolved.
-            routine = this.GameController.SelectTargetAndDealDamage(this, this, 1, targetCanDealDamage: (DamageTargetController t) => t.IsMage);
+            routine = this.GameController.SelectTargetAndDealDamage(this, this, 1, targetCriteria: (DamageTargetController t) => t.IsMage);
             this.GameController.ExhaustCoroutine(routine);
             yield return this.GameController.StartCoroutine(routine);
         }

@@ -24,7 +24,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		{
 			List<Effect> effects = new List<Effect>();
 
-			Effect damageEffect = new Effect(this.GameController, $"Suffer 2 damage", (() => this.GameController.SelectTargetAndDealDamage(this, this, 2, targetCanDealDamage: (DamageTargetController dt) => dt.IsMage)), null);
+			Effect damageEffect = new Effect(this.GameController, $"Suffer 2 damage", (() => this.GameController.SelectTargetAndDealDamage(this, this, 2, targetCriteria: (DamageTargetController dt) => dt.IsMage)), null);
 			effects.Add(damageEffect);
 
 

@@ -23,7 +23,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			{
 				List<SelectTargetActivation> storedResults = new List<SelectTargetActivation>();
 
-				IEnumerator coroutine = this.GameController.SelectTargetAndDealDamage(this, this, 1, (DamageTargetController t) => alliesWithCardsInHand.Contains(t), SelectTargetReason.PlayerToSufferDamage, storedResults: storedResults);
+				IEnumerator coroutine = this.GameController.SelectTargetAndDealDamage(this, this, 1, (DamageTargetController t) => alliesWithCardsInHand.Contains(t), SelectTargetReason.PlayerToSufferDamage, storedResultsSelectTarget: storedResults);
 				this.GameController.ExhaustCoroutine(coroutine);
 				yield return this.GameController.StartCoroutine(coroutine);
 

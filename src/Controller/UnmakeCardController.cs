@@ -16,12 +16,12 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         public override IEnumerator Play()
         {
-            GameAction action = base.GameController.Unleash(this, false, null);
+            GameAction action = base.GameController.Unleash(this);
             IEnumerator coroutine = base.GameController.DoAction(action);
             base.GameController.ExhaustCoroutine(coroutine);
             yield return base.GameController.StartCoroutine(coroutine);
 
-            action = base.GameController.Unleash(this, false, null);
+            action = base.GameController.Unleash(this);
             coroutine = base.GameController.DoAction(action);
             base.GameController.ExhaustCoroutine(coroutine);
             yield return base.GameController.StartCoroutine(coroutine);

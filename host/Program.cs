@@ -1,0 +1,323 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Handelabra.AeonsEnd.Engine;
+using Handelabra.AeonsEnd.Engine.Controller;
+using Handelabra.AeonsEnd.Engine.Model;
+using Handelabra.AeonsEnd.Engine.Model.Definitions;
+
+namespace Handelabra.AeonsEnd.Host
+{
+    /// <summary>
+    /// The console front end: creates the game, runs its coroutines to their end on this thread,
+    /// shows the choices the engine offers and takes typed commands.
+    /// </summary>
+    public static class ConsoleHost
+    {
+        public const string Usage = "usage: dotnet run --project host -- NEMESIS MAGE[,MAGE..] (SUPPLY1,..,SUPPLY9 | MARKETSETUP) [SEED] [DIFFICULTY]";
+
+        private class QuitException : Exception { }
+
+        private static GameController gc;
+
+        public static int Main(string[] args)
+        {
+            Game game;
+            int seed;
+            try
+            {
+                game = CreateGame(args, out seed);
+            }
+            catch (ArgumentException e)
+            {
+                Console.WriteLine(e.Message);
+                Console.WriteLine(Usage);
+                return 2;
+            }
+            try
+            {
+                while (true)
+                {
+                    Play(game);
+                    Console.WriteLine($"Game over: {gc.GameOverEndingResult} (seed {seed})");
+                    if (Ask("play the same match again? y/n") != "y")
+                    {
+                        return 0;
+                    }
+                    game = new Game(game, true);
+                }
+            }
+            catch (QuitException)
+            {
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// Checks the arguments against the definitions and creates the game.
+        /// </summary>
+        public static Game CreateGame(string[] args, out int seed)
+        {
+            if (args.Length < 3 || args.Length > 5)
+            {
+                throw new ArgumentException("Wrong number of arguments.");
+            }
+            try
+            {
+                DefinitionCache.GetNemesisDefinition(args[0]);
+            }
+            catch (Exception)
+            {
+                throw new ArgumentException("Unknown nemesis: " + args[0]);
+            }
+            var mages = args[1].Split(',');
+            if (mages.Length < 1 || mages.Length > 4)
+            {
+                throw new ArgumentException("One to four mages are needed.");
+            }
+            foreach (var mage in mages.Where(m => DefinitionCache.GetMageDefinition(m) == null))
+            {
+                throw new ArgumentException("Unknown mage: " + mage);
+            }
+            seed = Environment.TickCount;
+            if (args.Length > 3 && !int.TryParse(args[3], out seed))
+            {
+                throw new ArgumentException("The seed must be a number: " + args[3]);
+            }
+            Difficulty? difficulty = null;
+            if (args.Length > 4)
+            {
+                if (!Enum.TryParse(args[4], out Difficulty d) || !Enum.IsDefined(d))
+                {
+                    throw new ArgumentException("Unknown difficulty: " + args[4] + " (" + string.Join(", ", Enum.GetNames<Difficulty>()) + ")");
+                }
+                difficulty = d;
+            }
+            var supply = args[2].Split(',');
+            if (supply.Length == 1)
+            {
+                var setup = DefinitionCache.GetMarketSetupDefinition(supply[0]);
+                if (setup == null)
+                {
+                    throw new ArgumentException("Unknown market setup: " + supply[0]);
+                }
+                supply = DrawMarket(setup, new Random(seed));
+            }
+            if (supply.Length != 9)
+            {
+                throw new ArgumentException("Nine supply cards or one market setup are needed.");
+            }
+            foreach (var card in supply.Where(s => DefinitionCache.GetPlayerCardDefinition(s) == null))
+            {
+                throw new ArgumentException("Unknown supply card: " + card);
+            }
+            return new Game(args[0], mages, supply, seed, null, difficulty);
+        }
+
+        /// <summary>
+        /// Draws one card for each slot of the setup among the player cards of its type and cost range.
+        /// </summary>
+        public static string[] DrawMarket(MarketSetupDefinition setup, Random rng)
+        {
+            var all = BaseDefinition.LoadJSONArray("PlayerCardList", "cards")
+                .Select(v => DefinitionCache.GetPlayerCardDefinition(v.Obj.GetString("identifier"))).ToList();
+            var chosen = new List<string>();
+            foreach (var slot in setup.Slots)
+            {
+                var candidates = all.Where(d => d.PlayerCardType == slot.CardType && !chosen.Contains(d.Identifier)
+                    && (slot.MinimumCost == null || d.Cost >= slot.MinimumCost) && (slot.MaximumCost == null || d.Cost <= slot.MaximumCost)).ToList();
+                if (candidates.Count == 0)
+                {
+                    throw new ArgumentException("No card fits a slot of market setup " + setup.Identifier);
+                }
+                chosen.Add(candidates[rng.Next(candidates.Count)].Identifier);
+            }
+            return chosen.ToArray();
+        }
+
+        /// <summary>
+        /// Runs one game from its start to its end.
+        /// </summary>
+        private static void Play(Game game)
+        {
+            gc = new GameController(game);
+            gc.ExhaustCoroutine = Exhaust;
+            gc.StartCoroutine = c => null;
+            gc.OnShouldNotifyDidPerformActionInvoker = a => true;
+            gc.OnDidPerformActionInvoker = Announce;
+            gc.OnExclusiveActivationInvoker = (activations, group) => ResolveGroup(group);
+            Exhaust(gc.StartGame(false));
+            while (!gc.IsGameOver)
+            {
+                if (gc.IsReadyToEnterNextState)
+                {
+                    Exhaust(gc.EnterNextState());
+                }
+                else if (!UseOne(gc.Activations.ToList()))
+                {
+                    Console.WriteLine("Nothing can be used, but the state is not finished: " + string.Join(", ", gc.Activations));
+                    return;
+                }
+            }
+        }
+
+        private static void Exhaust(IEnumerator coroutine)
+        {
+            while (coroutine != null && coroutine.MoveNext())
+            {
+                if (coroutine.Current is IEnumerator nested)
+                {
+                    Exhaust(nested);
+                }
+            }
+        }
+
+        private static IEnumerator Announce(GameAction action)
+        {
+            Console.WriteLine("  * " + action.ToFriendlyString(true));
+            yield break;
+        }
+
+        private static IEnumerator ResolveGroup(ActivationGroup group)
+        {
+            while (!group.IsFinished && !gc.IsGameOver && UseOne(group.Activations.ToList()))
+            {
+            }
+            yield break;
+        }
+
+        /// <summary>
+        /// One decision: shows the game, takes a usable activation, asks what it needs and uses it.
+        /// Returns false when nothing is usable.
+        /// </summary>
+        private static bool UseOne(List<Activation> pool)
+        {
+            var usable = pool.Where(a => a.CanBeUsedByView).ToList();
+            if (usable.Count == 0)
+            {
+                return false;
+            }
+            Status();
+            for (int i = 0; i < usable.Count; i++)
+            {
+                Console.WriteLine($"  {i}) {usable[i].ToFriendlyString()}{(usable[i].IsOptional ? "" : " [required]")}");
+            }
+            var activation = usable[Pick(usable.Count, false)];
+            if (Configure(activation))
+            {
+                if (activation.IsReadyToProceed())
+                {
+                    Exhaust(activation.Proceed());
+                }
+                else
+                {
+                    Console.WriteLine("  (that needs more)");
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Asks for what the activation needs from its own choice lists; false when nothing can be chosen.
+        /// </summary>
+        private static bool Configure(Activation activation)
+        {
+            switch (activation)
+            {
+                case ISelectionActivation selection:
+                    var choices = ((IEnumerable)activation.GetType().GetMethod("GetChoices").Invoke(activation, null)).Cast<BaseController>().ToList();
+                    if (choices.Count == 0 && !activation.IsOptional)
+                    {
+                        return false;
+                    }
+                    for (int i = 0; i < choices.Count; i++)
+                    {
+                        Console.WriteLine($"    {i}) {Label(choices[i])}");
+                    }
+                    selection.GiveInfo(Pick(choices.Count, activation.IsOptional));
+                    return selection.HasSelectionBeenMade;
+                case CastSpellActivation cast when !cast.DelayedTargeting && (cast.SpellToCast.Damage ?? 0) > 0:
+                    var targets = cast.FindValidDamageTargets().Where(cast.IsTargetAllowed).ToList();
+                    if (targets.Count == 0)
+                    {
+                        return true;
+                    }
+                    for (int i = 0; i < targets.Count; i++)
+                    {
+                        Console.WriteLine($"    {i}) {targets[i].Title} (life {targets[i].Life}) takes {cast.GetDamageAmountPreview(targets[i])}");
+                    }
+                    cast.GiveInfo(targets[Pick(targets.Count, false)]);
+                    return true;
+                case PrepSpellActivation prep:
+                    var breaches = prep.SpellToPrep.OwnerMageController.BreachControllers.Where(prep.IsValidBreachPlacement).ToList();
+                    if (breaches.Count == 0)
+                    {
+                        return false;
+                    }
+                    for (int i = 0; i < breaches.Count; i++)
+                    {
+                        Console.WriteLine($"    {i}) {breaches[i].ToFriendlyString()}");
+                    }
+                    prep.GiveInfo(Enumerable.Range(0, prep.SpellToPrep.NumberOfBreachesRequired ?? 1).Select(n => breaches[Pick(breaches.Count, false)]).ToArray());
+                    return true;
+                case BreachActivation breach:
+                    breach.GiveInfo(breach.IsValidOpen() && (!breach.IsValidFocus() || Ask("open (o) or focus (f)?") == "o"));
+                    return true;
+                case SupplyPileActivation pile when pile.DestinationChoices.Count() > 1:
+                    var destinations = pile.DestinationChoices.ToList();
+                    for (int i = 0; i < destinations.Count; i++)
+                    {
+                        Console.WriteLine($"    {i}) {destinations[i].Title}");
+                    }
+                    pile.GiveInfo(destinations[Pick(destinations.Count, false)]);
+                    return true;
+                default:
+                    return true;
+            }
+        }
+
+        private static string Label(BaseController controller)
+        {
+            return controller is BreachController breach ? breach.ToFriendlyString() : controller.Title;
+        }
+
+        private static void Status()
+        {
+            var state = gc.StateController;
+            Console.WriteLine($"\n[{state?.ToShortString()}] {state?.ToFriendlyString()}  Gravehold {gc.GraveholdController.Life}  {gc.NemesisController.Title} {gc.NemesisController.Life}");
+            foreach (var mage in gc.MageControllers)
+            {
+                Console.WriteLine($"  {mage.Title}: life {mage.Life} aether {mage.AetherTotal} charges {mage.Charges}/{mage.AbilityRequiredCharges}"
+                    + $" hand [{string.Join(", ", mage.Hand.CardControllers.Select(c => c.Title))}]"
+                    + $" breaches [{string.Join("; ", mage.BreachControllers.Select(b => b.ToFriendlyString()))}]");
+            }
+        }
+
+        /// <summary>
+        /// Asks for a number below n (or -1 when none may be chosen) until one is given.
+        /// </summary>
+        private static int Pick(int n, bool allowNone)
+        {
+            while (true)
+            {
+                var answer = Ask(allowNone ? $"choose 0..{n - 1} or -1:" : $"choose 0..{n - 1}:");
+                if (int.TryParse(answer, out var k) && (k >= 0 && k < n || allowNone && k == -1))
+                {
+                    return k;
+                }
+            }
+        }
+
+        private static string Ask(string prompt)
+        {
+            Console.Write(prompt + " ");
+            var answer = (Console.ReadLine() ?? "q").Trim();
+            if (answer == "q")
+            {
+                throw new QuitException();
+            }
+            return answer;
+        }
+    }
+}
