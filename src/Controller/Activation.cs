@@ -295,6 +295,16 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		{
 			this.GameController.DisableActivations(this, a => a == this);
 		}
+
+		protected void ExhaustCoroutine(IEnumerator coroutine)
+		{
+			this.GameController.ExhaustCoroutine(coroutine);
+		}
+
+		protected object StartCoroutine(IEnumerator coroutine)
+		{
+			return this.GameController.StartCoroutine(coroutine);
+		}
 		#endregion
 
 		/// <summary>
@@ -425,7 +435,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 							amount: amount,
 							supplyPile: supplyPile,
 							destination: destination,
-							allActivations: activationsAtTimeOfRecording,
+							otherActivations: activationsAtTimeOfRecording,
 							additionalDestinations: additionalDestinations
 						);
 				}

@@ -568,7 +568,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// The stored value wins whenever it is set, including false; valueIfNotSet is used only
         /// when the key holds no value.
         /// </summary>
-        protected bool? GetPropertyBool(string key, bool? valueIfNotSet)
+        protected bool? GetPropertyBool(string key, bool? valueIfNotSet = null)
         {
             bool? value = BaseModel.GetPropertyBool(key);
             if (value != null)

@@ -150,7 +150,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		public override IEnumerator DoActivation()
 		{
 			// Record journal entry
-			RecordUseActivationJournalEntry(MageToCastSpell.Mage, card: SpellToCast.PlayerCard, target: DamageTarget?.DamageTarget);
+			RecordUseActivationJournalEntry(MageToCastSpell.Mage, card: SpellToCast.PlayerCard, damageTarget: DamageTarget?.DamageTarget);
 			
 			IEnumerator coroutine = null;
 		    GameAction gameAction;

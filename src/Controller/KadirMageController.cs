@@ -49,7 +49,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 {
                     GameAction move = GameController.MoveCard(this, pc, MageController.Hand, MoveCardReason.MoveCardToHand);
                     return GameController.DoAction(move);
-                }, SelectCardReason.MoveCardToHand, allowCancel: true, maxNumberOfCards: 3);
+                }, SelectCardReason.MoveCardToHand, isOptional: true, numberOfCards: 3);
                 GameController.ExhaustCoroutine(coroutine);
                 yield return GameController.StartCoroutine(coroutine);
             }

@@ -79,7 +79,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                         CardBeingMoved.RemoveCardTriggers();
                     }
                     // Move the card
-                    location.AddCard(cardModel, clearStackIndex: false, index: Index);
+                    location.AddCard(cardModel, toIndex: Index);
                     // The last source in the chain that is not an activation decides what
                     // knowledge of the card is revealed.
                     BaseController affectsCardsSourceController = GetSourcesRecursive().Where((BaseController bc) => !(bc is Activation)).LastOrDefault();
@@ -111,7 +111,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                     {
                         // Extra destinations skip the location check, and they are still used when
                         // the main location model is null.
-                        lc.Location.AddCard(cardModel, clearStackIndex: false, skipCheck: true, index: Index);
+                        lc.Location.AddCard(cardModel, toIndex: Index, cardGoingToMultipleLocations: true);
                     }
                 }
             }

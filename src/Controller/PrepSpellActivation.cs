@@ -109,7 +109,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         public override IEnumerator DoActivation()
         {
             //Record journal entry
-            RecordUseActivationJournalEntry(card: SpellToPrep.Card, breach: DestinationBreach.Breach, additionalBreaches: AdditionalBreaches?.Select(b => b.Breach).Cast<Location>().ToList());
+            RecordUseActivationJournalEntry(card: SpellToPrep.Card, breach: DestinationBreach.Breach, additionalDestinations: AdditionalBreaches?.Select(b => b.Breach).Cast<Location>().ToList());
 
             // Deactivate self
             DeactivateSelf();

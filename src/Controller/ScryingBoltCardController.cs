@@ -41,7 +41,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             if(mageController.Charges > 0)
             {
                 var storedResults = new List<SpendChargesActivation>();
-                spellCoroutine = this.GameController.ActivateSpendCharges(this, mageController, new int?(1), true, storedResults, true);
+                spellCoroutine = this.GameController.ActivateSpendCharges(this, mageController, 1, true, storedResults, true);
                 this.GameController.ExhaustCoroutine(spellCoroutine);
                 yield return this.GameController.StartCoroutine(spellCoroutine);
                 if (DidSpendCharges(storedResults))

@@ -42,7 +42,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         #region Constructors
 
         public SelectBreachActivation(GameController gameController, BaseController source, IEnumerable<MageController> decisionMakers, IEnumerable<BreachController> choices, SelectBreachReason reason, bool isOptional = false)
-            : base(gameController, source, decisionMakers, choices, true, isOptional)
+            : base(gameController, source, decisionMakers, choices, true, isOptional, null)
         {
             SelectBreachReason = reason;
         }

@@ -95,7 +95,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         public override void RecordJournalEntry()
         {
             // With no selection the journal records a null card.
-            RecordUseActivationJournalEntry(trueCard: SelectedCard?.Card);
+            RecordUseActivationJournalEntry(card: SelectedCard?.Card);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             // The journal stores the index among the filtered choices. Replaying depends on the
             // same criteria results.
-            RecordUseActivationJournalEntry(choiceIndex: EffectChoices.IndexOf(SelectedEffect));
+            RecordUseActivationJournalEntry(effectIndex: EffectChoices.IndexOf(SelectedEffect));
         }
     }
 }

@@ -75,7 +75,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             // Amount is never set here, since the base gets null, so the journal amount is always
             // null. DamageAmount is not recorded.
-            RecordUseActivationJournalEntry(target: SelectedTarget?.DamageTarget, amount: Amount);
+            RecordUseActivationJournalEntry(damageTarget: SelectedTarget?.DamageTarget, amount: Amount);
         }
 
         /*

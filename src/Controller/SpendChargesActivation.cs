@@ -52,7 +52,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		public override IEnumerator DoActivation()
 		{
 			// Record journal entry
-			RecordUseActivationJournalEntry(MageToCharge.Mage, numCharges: NumberOfCharges);
+			RecordUseActivationJournalEntry(MageToCharge.Mage, amount: NumberOfCharges);
 			
 			// Deactivate self
 		    DeactivateSelf();

@@ -14,7 +14,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		{
 			// Runs before this card is destroyed, and only when a ReduceDurabilityAction caused
 			// it. Wearing out grants the owner 2 life; other destruction grants nothing.
-			AddTrigger<DestroyCardAction>((DestroyCardAction dc) => dc.CardBeingDestroyed == this && dc.SourceGameAction != null && dc.SourceGameAction is ReduceDurabilityAction, (DestroyCardAction dc) => this.GameController.DoAction(this.GameController.GainLife(this, this.OwnerMageController, 2, false, null), true, true), TriggerTiming.Before, TriggerPriority.Standard, false, false, null);
+			AddTrigger<DestroyCardAction>((DestroyCardAction dc) => dc.CardBeingDestroyed == this && dc.SourceGameAction != null && dc.SourceGameAction is ReduceDurabilityAction, (DestroyCardAction dc) => this.GameController.DoAction(this.GameController.GainLife(this, this.OwnerMageController, 2), true, true), TriggerTiming.Before, TriggerPriority.Standard, false);
 		}
 
 		public override IEnumerator Play()
@@ -24,12 +24,12 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			IEnumerator select = this.GameController.SelectAndFocusBreach(this, (BreachController bc) => true, storedResults, null);
 			this.GameController.ExhaustCoroutine(select);
 			yield return this.GameController.StartCoroutine(select);
-			BreachController selectedBreach = PlayerCardController.GetSelectedBreach(storedResults);
+			BreachController selectedBreach = this.GetSelectedBreach(storedResults);
 			// A second focus is applied only to a selected breach that is still closed. A null
 			// selection or an open breach skips it.
 			if (selectedBreach != null && !selectedBreach.IsOpen)
 			{
-				GameAction focus = this.GameController.FocusBreach(this, selectedBreach, false);
+				GameAction focus = this.GameController.FocusBreach(this, selectedBreach);
 				select = this.GameController.DoAction(focus, true, true);
 				this.GameController.ExhaustCoroutine(select);
 				yield return this.GameController.StartCoroutine(select);

@@ -216,7 +216,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             // The journal entry is written before aether is spent or the card is gained, so it is
             // recorded even if the gain fails.
-            RecordUseActivationJournalEntry(supplyPile: SupplyPile.Location, gainedLocation: SelectedDestination.Location);
+            RecordUseActivationJournalEntry(supplyPile: SupplyPile.Location, destination: SelectedDestination.Location);
             if (!IgnoreCost)
             {
                 // The cost is read from the top card at this point, before the gain removes that

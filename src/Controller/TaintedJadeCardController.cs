@@ -19,7 +19,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
             // Out-of-play trigger so it still fires once this card has left play. It skips
             // destructions this card causes itself, so the paid destroy option deals no damage.
-            this.AddTrigger((DestroyCardAction dc) => dc.CardBeingDestroyed == this && dc.SourceController != this, this.DestroyDamageResponse, TriggerTiming.After, isOptional: true);
+            this.AddTrigger((DestroyCardAction dc) => dc.CardBeingDestroyed == this && dc.SourceController != this, this.DestroyDamageResponse, TriggerTiming.After, isOutOfPlayTrigger: true);
         }
 
         private IEnumerator DestroyDamageResponse(DestroyCardAction dc)

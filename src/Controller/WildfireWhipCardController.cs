@@ -78,14 +78,14 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         public override IEnumerator ActivatePassiveWhilePrepped()
         {
             IEnumerable<SpellPlayerCardController> poss = GameController.MageControllers.SelectMany((MageController mc) => mc.PreppedSpellPlayerCardControllers);
-            IEnumerator castCoroutine = GameController.ActivateCastSpells(this, MageController, poss);
+            IEnumerator castCoroutine = GameController.ActivateCastSpells(this, MageController, poss, false);
             GameController.ExhaustCoroutine(castCoroutine);
             yield return GameController.StartCoroutine(castCoroutine);
         }
 
         public IEnumerator ActivatePassiveWhilePreppedForNewSpell(PrepSpellAction action)
         {
-            IEnumerator castCoroutine = GameController.ActivateCastSpell(this, MageController, action.SpellBeingPrepped);
+            IEnumerator castCoroutine = GameController.ActivateCastSpell(this, MageController, action.SpellBeingPrepped, false);
             GameController.ExhaustCoroutine(castCoroutine);
             yield return GameController.StartCoroutine(castCoroutine);
         }

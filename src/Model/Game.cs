@@ -485,6 +485,46 @@ namespace Handelabra.AeonsEnd.Engine.Model
             }
         }
 
+        /// <summary>
+        /// Restores what the save leaves out, such as definitions, on every model once the whole
+        /// game has been read back. The nemesis goes first because it registers the nemesis card
+        /// definitions the cards look up, and the cards go after every location they can be in.
+        /// </summary>
+        public void OnDeserialization(object sender)
+        {
+            this.Nemesis.DeserializeModel();
+            foreach (Mage mage in this.Mages)
+            {
+                mage.DeserializeModel();
+            }
+
+            List<Location> locations = new List<Location> { SupplyArea, TurnOrderDeck, TurnOrderDiscard, OutOfGame, RevealArea,
+                this.Nemesis.NemesisSpecificDeck, this.Nemesis.NemesisSpecificDiscard };
+            locations.AddRange(this.TurnTakers.SelectMany(tt => new Location[] { tt.Deck, tt.Discard, tt.PlayArea }));
+            locations.AddRange(this.Mages.SelectMany(m => new Location[] { m.Hand, m.BreachArea, m.MageSpecificLocation }));
+            // Supply piles and breaches are sub-locations; NullifySubLocation can leave null slots.
+            locations = locations.Where(l => l != null).SelectMany(l => l.SubLocations.Where(s => s != null).Prepend(l)).ToList();
+            foreach (Location location in locations)
+            {
+                location.DeserializeModel();
+            }
+
+            foreach (Card card in this.Cards.Union(locations.SelectMany(l => l.Cards)))
+            {
+                card.DeserializeModel();
+            }
+
+            foreach (State state in this.TurnTakers.SelectMany(tt => tt.States).Union(new State[] { State, OverrideNextState, GameSetupState, DetermineNextTurnState }).Where(s => s != null))
+            {
+                state.DeserializeModel();
+            }
+
+            foreach (DamageTarget damageTarget in this.Nemesis.NemesisSpecificTargets.Append(Gravehold))
+            {
+                damageTarget.DeserializeModel();
+            }
+        }
+
         public T FindDefinitionByIdentifier<T>(string identifier) where T : BaseDefinition, new()
         {
             return DefinitionCache.FindDefinitionByIdentifier<T>(identifier);

@@ -58,7 +58,7 @@ namespace Handelabra.AeonsEnd.Engine.Model.Definitions {
 
             this.MageSpecificLocationIdentifier = GetString(jsonObject, "mageSpecificLocationIdentifier");
             this.MageSpecificLocationTitle = GetString(jsonObject, "mageSpecificLocationTitle");
-            this.MageSpecificLocationType = this.GetEnum<LocationType>(jsonObject, "mageSpecificLocationType");
+            this.MageSpecificLocationType = this.GetEnum<LocationType>(jsonObject, "mageSpecificLocationType", true);
 
             // Breach order follows the "breachSetup" array, and each breach identifier must be
             // unique because Dictionary.Add throws on a duplicate.
