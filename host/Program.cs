@@ -288,9 +288,9 @@ namespace Handelabra.AeonsEnd.Host
             Console.WriteLine($"\n[{state?.ToShortString()}] {state?.ToFriendlyString()}  Gravehold {gc.GraveholdController.Life}  {gc.NemesisController.Title} {gc.NemesisController.Life}");
             foreach (var mage in gc.MageControllers)
             {
-                Console.WriteLine($"  {mage.Title}: life {mage.Life} aether {mage.AetherTotal} charges {mage.Charges}/{mage.AbilityRequiredCharges}"
+                Console.WriteLine($"  {mage.Title}: life {mage.Life?.ToString() ?? "exhausted"} aether {mage.AetherTotal} charges {mage.Charges}/{mage.AbilityRequiredCharges}"
                     + $" hand [{string.Join(", ", mage.Hand.CardControllers.Select(c => c.Title))}]"
-                    + $" breaches [{string.Join("; ", mage.BreachControllers.Select(b => b.ToFriendlyString()))}]");
+                    + $" breaches [{string.Join("; ", mage.BreachControllers.Select(b => b.Title + " " + b.GetBreachStateString() + string.Concat(b.CardControllers.Select(c => " " + c.Title))))}]");
             }
         }
 
