@@ -1,7 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Handelabra.AeonsEnd.Engine;
 using Handelabra.AeonsEnd.Engine.Controller;
 using Handelabra.AeonsEnd.Engine.Model;
@@ -11,46 +15,93 @@ namespace Handelabra.AeonsEnd.Host
 {
     /// <summary>
     /// The console front end: creates the game, runs its coroutines to their end on this thread,
-    /// shows the choices the engine offers and takes typed commands.
+    /// shows the choices the engine offers and takes typed commands. It writes the game to the save
+    /// file whenever the engine suggests a save, and keeps those save points for undo.
     /// </summary>
     public static class ConsoleHost
     {
-        public const string Usage = "usage: dotnet run --project host -- NEMESIS MAGE[,MAGE..] (SUPPLY1,..,SUPPLY9 | MARKETSETUP) [SEED] [DIFFICULTY]";
+        public const string Usage = "usage: dotnet run --project host -- (NEMESIS MAGE[,MAGE..] (SUPPLY1,..,SUPPLY9 | MARKETSETUP) [SEED] [DIFFICULTY] | --continue FILE | --replay FILE) [--save FILE]";
 
         private class QuitException : Exception { }
 
+        private class UndoException : Exception { }
+
         private static GameController gc;
+
+        /// <summary>
+        /// Where each suggested save is written: the --save FILE, else the file continued or replayed, else game.sav.
+        /// </summary>
+        private static string saveFile;
+
+        /// <summary>
+        /// The saves since the last clear, each with the number of answers typed when it was taken.
+        /// </summary>
+        private static List<(byte[] Data, int Answers)> savePoints = new List<(byte[] Data, int Answers)>();
+
+        private static int answers;
+
+        /// <summary>
+        /// The recorded choices of a game being replayed; the next one is the first this game has not recorded yet.
+        /// </summary>
+        private static List<UseActivationJournalEntry> replay = new List<UseActivationJournalEntry>();
 
         public static int Main(string[] args)
         {
             Game game;
-            int seed;
+            bool continuing = false;
+            savePoints.Clear();
+            replay.Clear();
+            answers = 0;
+            int save = Array.IndexOf(args, "--save");
+            saveFile = save >= 0 && save + 1 < args.Length ? args[save + 1] : args.Length > 1 && args[0].StartsWith("--") ? args[1] : "game.sav";
+            args = save >= 0 ? args.Take(save).Concat(args.Skip(save + 2)).ToArray() : args;
             try
             {
-                game = CreateGame(args, out seed);
+                if (args.Length == 2 && (args[0] == "--continue" || args[0] == "--replay"))
+                {
+                    game = Deserialize(File.ReadAllBytes(args[1]));
+                    continuing = args[0] == "--continue";
+                    if (!continuing)
+                    {
+                        replay.AddRange(game.Journal.JournalEntries.OfType<UseActivationJournalEntry>());
+                        game = new Game(game, true);
+                    }
+                }
+                else
+                {
+                    game = CreateGame(args, out _);
+                }
             }
-            catch (ArgumentException e)
+            catch (Exception e) when (e is ArgumentException || e is IOException || e is SerializationException)
             {
                 Console.WriteLine(e.Message);
                 Console.WriteLine(Usage);
                 return 2;
             }
-            try
+            while (true)
             {
-                while (true)
+                try
                 {
-                    Play(game);
-                    Console.WriteLine($"Game over: {gc.GameOverEndingResult} (seed {seed})");
+                    Play(game, continuing);
+                    Console.WriteLine($"Game over: {gc.GameOverEndingResult} (seed {gc.Game.RandomSeed})");
                     if (Ask("play the same match again? y/n") != "y")
                     {
                         return 0;
                     }
-                    game = new Game(game, true);
+                    game = new Game(gc.Game, true);
+                    continuing = false;
                 }
-            }
-            catch (QuitException)
-            {
-                return 0;
+                catch (QuitException)
+                {
+                    return 0;
+                }
+                catch (UndoException)
+                {
+                    game = Deserialize(savePoints[savePoints.Count - 1].Data);
+                    savePoints[savePoints.Count - 1] = (savePoints[savePoints.Count - 1].Data, answers);
+                    replay.Clear();
+                    continuing = true;
+                }
             }
         }
 
@@ -137,9 +188,9 @@ namespace Handelabra.AeonsEnd.Host
         }
 
         /// <summary>
-        /// Runs one game from its start to its end.
+        /// Runs one game from its start, or from where it was saved, to its end.
         /// </summary>
-        private static void Play(Game game)
+        private static void Play(Game game, bool continuing)
         {
             gc = new GameController(game);
             gc.ExhaustCoroutine = Exhaust;
@@ -147,7 +198,13 @@ namespace Handelabra.AeonsEnd.Host
             gc.OnShouldNotifyDidPerformActionInvoker = a => true;
             gc.OnDidPerformActionInvoker = Announce;
             gc.OnExclusiveActivationInvoker = (activations, group) => ResolveGroup(group);
-            Exhaust(gc.StartGame(false));
+            gc.OnSuggestSaveInvoker = Save;
+            gc.OnClearSaveInvoker = () => savePoints.Clear();
+            Exhaust(gc.StartGame(continuing));
+            if (continuing && !gc.HasRunCurrentState)
+            {
+                Exhaust(gc.RunCurrentState(true));
+            }
             while (!gc.IsGameOver)
             {
                 if (gc.IsReadyToEnterNextState)
@@ -159,6 +216,73 @@ namespace Handelabra.AeonsEnd.Host
                     Console.WriteLine("Nothing can be used, but the state is not finished: " + string.Join(", ", gc.Activations));
                     return;
                 }
+            }
+        }
+
+        private static void Save()
+        {
+            var data = Serialize(gc.Game);
+            savePoints.Add((data, answers));
+            File.WriteAllBytes(saveFile, data);
+        }
+
+        public static byte[] Serialize(Game game)
+        {
+            using (var stream = new MemoryStream())
+            {
+                Formatter().Serialize(stream, game);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Reads a saved game back; the formatter has Game.OnDeserialization restore the definitions.
+        /// </summary>
+        public static Game Deserialize(byte[] data)
+        {
+            using (var stream = new MemoryStream(data))
+            {
+                return (Game)Formatter().Deserialize(stream);
+            }
+        }
+
+        private static BinaryFormatter Formatter()
+        {
+            var selector = new SurrogateSelector();
+            selector.AddSurrogate(typeof(Random), new StreamingContext(StreamingContextStates.All), new RandomSurrogate());
+            return new BinaryFormatter { SurrogateSelector = selector };
+        }
+
+        /// <summary>
+        /// System.Random is not serializable on this runtime: this keeps the state of the seeded generator inside it.
+        /// </summary>
+        private class RandomSurrogate : ISerializationSurrogate
+        {
+            private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic;
+            private static readonly FieldInfo Impl = typeof(Random).GetField("_impl", Fields);
+
+            public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+            {
+                var impl = Impl.GetValue(obj);
+                var prng = impl.GetType().GetField("_prng", Fields).GetValue(impl);
+                foreach (var field in prng.GetType().GetFields(Fields))
+                {
+                    info.AddValue(field.Name, field.GetValue(prng));
+                }
+            }
+
+            public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+            {
+                var impl = Impl.GetValue(new Random(0));
+                var prngField = impl.GetType().GetField("_prng", Fields);
+                var prng = prngField.GetValue(impl);
+                foreach (var field in prng.GetType().GetFields(Fields))
+                {
+                    field.SetValue(prng, info.GetValue(field.Name, field.FieldType));
+                }
+                prngField.SetValue(impl, prng);
+                Impl.SetValue(obj, impl);
+                return obj;
             }
         }
 
@@ -197,6 +321,22 @@ namespace Handelabra.AeonsEnd.Host
             if (usable.Count == 0)
             {
                 return false;
+            }
+            var done = gc.Game.Journal.JournalEntries.OfType<UseActivationJournalEntry>().Count();
+            var entry = done < replay.Count ? replay[done] : null;
+            if (entry != null)
+            {
+                // A SelectCard activation's identifier holds its selection, so the type alone finds it.
+                var replayed = usable.FirstOrDefault(a => a.GetType().Name == entry.ActivationType && a.InstanceIdentifier == entry.ActivationInstanceIdentifier)
+                    ?? usable.FirstOrDefault(a => a.GetType().Name == entry.ActivationType);
+                if (replayed != null && replayed.ConfigureWithUseActivationJournalEntry(entry) && replayed.IsReadyToProceed())
+                {
+                    Console.WriteLine("  > " + replayed.ToFriendlyString());
+                    Exhaust(replayed.Proceed());
+                    return true;
+                }
+                Console.WriteLine("The replay stops: nothing matches " + entry.ActivationInstanceIdentifier);
+                replay.Clear();
             }
             Status();
             for (int i = 0; i < usable.Count; i++)
@@ -317,6 +457,19 @@ namespace Handelabra.AeonsEnd.Host
             {
                 throw new QuitException();
             }
+            if (answer == "undo")
+            {
+                // Save points taken since the last answer stand for the present; undo goes to the one before.
+                int last = savePoints.FindLastIndex(p => p.Answers < answers);
+                if (last < 0)
+                {
+                    Console.WriteLine("nothing to undo");
+                    return Ask(prompt);
+                }
+                savePoints.RemoveRange(last + 1, savePoints.Count - last - 1);
+                throw new UndoException();
+            }
+            answers++;
             return answer;
         }
     }

@@ -474,10 +474,11 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 				BreachController breachController = null;
 				if (entry.Breach != null)
 				{
-					var owner = entry.Breach.OwnerTurnTaker;
-					// A breach with no owner falls back to the first mage so that replay can
-					// continue; the error is logged first.
-					if (entry.Breach.OwnerTurnTaker == null) {
+					// The breach may have been destroyed since the entry was recorded, so its
+					// original owner is used. A breach with no owner falls back to the first mage
+					// so that replay can continue; the error is logged first.
+					var owner = entry.Breach.OriginalOwnerTurnTaker;
+					if (owner == null) {
 						Log.Error("Replay breach owner is null!");
 						owner = this.GameController.Game.Mages.First();
 					}

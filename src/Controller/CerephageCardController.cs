@@ -27,7 +27,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			List<SelectCardActivation> storedResults = new List<SelectCardActivation>();
 			// Empty piles (null top card) and piles topped by a non-player card are excluded
 			// before the choice is offered.
-			IEnumerable<LocationController> viableSupplies = GameController.GetSupplyPiles((l) => l.TopCard != null && l.TopCard.IsPlayerCard);
+			IEnumerable<LocationController> viableSupplies = GameController.GetSupplyPiles((l) => l.TopCard != null && l.TopCard.IsPlayerCard && l != PrinceOfGluttons.DevouredPile);
 			IEnumerable<CardController> viableSupplyCards = viableSupplies.Select((l) => l.TopCard);
 			coroutine = GameController.ActivateSelectCard(this, storedResults, viableSupplyCards, SelectCardReason.NemesisUnique, null, false, this.Life);
 			GameController.ExhaustCoroutine(coroutine);

@@ -76,9 +76,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             this.GameController.ExhaustCoroutine(resolveCo);
             yield return this.GameController.StartCoroutine(resolveCo);
             
-            // Ownership is cleared only after the destroy action finishes, because OwnerDeck and
-            // DiscardDestination read OwnerMage to decide where the destroyed card goes.
-            this.OwnerMage = null;
+            // Ownership is reset only after the destroy action finishes, because OwnerDeck and
+            // DiscardDestination read OwnerMage to decide where the destroyed card goes. A card
+            // sent to a mage's discard belongs to that mage; one back in the corruption deck to none.
+            this.OwnerMage = this.OwnerLocationController.OwnerMageController;
         }
 
         /// <summary>

@@ -2748,18 +2748,18 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         }
         /// <summary>
         /// Only activations whose state actually changed to the requested value are reported. A
-        /// non-controller source falls back to the first activation's source.
+        /// non-controller source counts as each activation's own, so it leaves no lasting mark.
         /// </summary>
         public void SetActivationsEnabled(object source, IEnumerable<Activation> activations, bool setEnabled, bool isSilent)
         {
             List<Activation> enabledChangedActivations = new List<Activation>();
             if (activations.Any())
             {
-                var sourceController = source is BaseController ? (BaseController)source : activations.First().SourceController;
+                var sourceController = source as BaseController;
                 foreach (var activation in activations)
                 {
                     bool oldValue = activation.IsEnabled;
-                    activation.SetEnabled(sourceController, setEnabled, isSilent);
+                    activation.SetEnabled(sourceController ?? activation, setEnabled, isSilent);
                     if (oldValue != setEnabled && oldValue != activation.IsEnabled)
                     {
                         enabledChangedActivations.Add(activation);

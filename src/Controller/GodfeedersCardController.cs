@@ -31,7 +31,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
 			// Find the most expensive gem
 			IEnumerable<LocationController> mostExpensiveGems = GameController.GetMostOrLeastExpensiveSupplyPiles(
-				(l) => l.TopCard.ToPlayerCard().IsGem,
+				(l) => l.TopCard.ToPlayerCard().IsGem && l != PrinceOfGluttons.DevouredPile,
 				true, 1);
 
 			// if there's a tie, select one

@@ -24,7 +24,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		public override IEnumerator Play()
 		{
 			//Nemesis devours the 2nd most expensive Gem.
-			var secondExpensiveGems = this.GameController.GetMostOrLeastExpensiveSupplyPiles((LocationController l) => l.TopCard != null && l.TopCard.IsPlayerCard && l.TopCard.ToPlayerCard().IsGem, true, 2);
+			var secondExpensiveGems = this.GameController.GetMostOrLeastExpensiveSupplyPiles((LocationController l) => l.TopCard != null && l.TopCard.IsPlayerCard && l.TopCard.ToPlayerCard().IsGem && l != PrinceOfGluttons.DevouredPile, true, 2);
 			// A null result skips the devour, but the damage below still runs.
 			if (secondExpensiveGems != null)
 			{

@@ -42,7 +42,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			var storedResults = new List<SelectCardActivation>();
 			// Any spell pile is eligible whatever its cost, so players always pick among all of
 			// them.
-			var supplies = this.GameController.GetSupplyPiles((LocationController l) => l.TopCard != null && l.TopCard.IsPlayerCard && l.TopCard.ToPlayerCard().IsSpell);
+			var supplies = this.GameController.GetSupplyPiles((LocationController l) => l.TopCard != null && l.TopCard.IsPlayerCard && l.TopCard.ToPlayerCard().IsSpell && l != PrinceOfGluttons.DevouredPile);
 			var cards = supplies.Select((LocationController l) => l.TopCard);
 			var decisionRoutine = this.GameController.ActivateSelectCard(this, storedResults, cards, SelectCardReason.NemesisUnique, null, false, 3);
 			this.GameController.ExhaustCoroutine(decisionRoutine);

@@ -131,7 +131,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             }
 
             // Select the least expensive pile.
-            IEnumerable<LocationController> leastExpensiveSupplies = GameController.GetMostOrLeastExpensiveSupplyPiles(l => true, false, 1);
+            IEnumerable<LocationController> leastExpensiveSupplies = GameController.GetMostOrLeastExpensiveSupplyPiles(l => l != this.DevouredPile, false, 1);
             if (leastExpensiveSupplies != null)
 			{
                 LocationController chosenLocationToDevour;

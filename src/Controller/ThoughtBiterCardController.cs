@@ -47,7 +47,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		private IEnumerator DevourResponse()
 		{
 			// false asks for the cheapest relic piles, and several piles can tie at that cost.
-			var leastExpensiveRelics = this.GameController.GetMostOrLeastExpensiveSupplyPiles((LocationController l) => l.TopCard.ToPlayerCard().IsRelic, false);
+			var leastExpensiveRelics = this.GameController.GetMostOrLeastExpensiveSupplyPiles((LocationController l) => l.TopCard.ToPlayerCard().IsRelic && l != PrinceOfGluttons.DevouredPile, false);
 
 			LocationController toDevour;
 			// Players pick only when piles tie. A single pile is devoured without a prompt.

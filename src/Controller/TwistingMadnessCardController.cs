@@ -24,7 +24,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 				public override IEnumerator ToDiscardEffect (MageController mageResolvingEffect)
 				{
 						//"[Mage] discards 4 cards.",
-						IEnumerator discardCoroutine = GameController.ActivateDiscardCardsFromHand (this, mageResolvingEffect, 4);
+						IEnumerator discardCoroutine = GameController.ActivateDiscardCardsFromHand (this, mageResolvingEffect, 4, null, false);
 						GameController.ExhaustCoroutine.Invoke (discardCoroutine);
 						yield return GameController.StartCoroutine (discardCoroutine);
 						//"Draw 1 card."

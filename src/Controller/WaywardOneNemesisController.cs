@@ -142,7 +142,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         public IEnumerator MisalignmentResponse(DealDamageAction dd)
         {
             int misalignedDamageAmount = this.GetMisalignedDamageAmount(dd.Amount);
-            GameAction adjustDamageAction = this.GameController.AdjustDamageAmount(this, dd, misalignedDamageAmount);
+            GameAction adjustDamageAction = this.GameController.AdjustDamageAmount(this, dd, misalignedDamageAmount, true);
 
             IEnumerator adjustDamageCoroutine = GameController.DoAction(adjustDamageAction);
             GameController.ExhaustCoroutine(adjustDamageCoroutine);

@@ -13,7 +13,7 @@ namespace Handelabra.AeonsEnd.Engine.Model
     public class Breach : Location
     {
         /// <summary>
-        /// Not written to the save data; Mage.Deserialize re-attaches it through SetDefinition.
+        /// Not written to the save data; Mage.Deserialize re-attaches it through SetDefinition, and Deserialize for a destroyed breach.
         /// </summary>
         [NonSerialized]
         private BreachDefinition _breachDefinition;
@@ -85,6 +85,15 @@ namespace Handelabra.AeonsEnd.Engine.Model
         {
             _breachDefinition = definition;
             InitialRotation = initialRotation;
+        }
+
+        /// <summary>
+        /// Mage.Deserialize restores the breaches still in a breach area; a destroyed breach, moved
+        /// out of the game, finds its definition here through the mage it was created for.
+        /// </summary>
+        protected override void Deserialize()
+        {
+            _breachDefinition = DefinitionCache.GetMageDefinition(MageIdentifier).BreachDefinitions.First(bd => bd.Identifier == Identifier);
         }
 
         public void SetDefinition(BreachDefinition definition)

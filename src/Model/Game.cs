@@ -218,8 +218,9 @@ namespace Handelabra.AeonsEnd.Engine.Model
 
             if (randomizer != null)
             {
-                // Throws if a randomizer is passed with a null seed. RandomSeed is not assigned on
-                // this path, so it stays null unless set elsewhere.
+                // Throws if a randomizer is passed with a null seed. The seed is kept so that this
+                // game can be restarted in turn.
+                RandomSeed = randomSeed;
                 InitialRNG = new Random(randomSeed.Value);
                 // The supplied randomizer is used as is, without reseeding, so any draws already
                 // taken from it are not repeated.
