@@ -90,6 +90,8 @@ namespace Handelabra.AeonsEnd.Host
                     }
                     game = new Game(gc.Game, true);
                     continuing = false;
+                    savePoints.Clear();
+                    replay.Clear();
                 }
                 catch (QuitException)
                 {
@@ -246,8 +248,13 @@ namespace Handelabra.AeonsEnd.Host
             }
         }
 
+        /// <summary>
+        /// The formatter is turned off on this runtime unless the program opts in; it does so here
+        /// rather than in its build file, so that it also saves when the tests run it.
+        /// </summary>
         private static BinaryFormatter Formatter()
         {
+            AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
             var selector = new SurrogateSelector();
             selector.AddSurrogate(typeof(Random), new StreamingContext(StreamingContextStates.All), new RandomSurrogate());
             return new BinaryFormatter { SurrogateSelector = selector };

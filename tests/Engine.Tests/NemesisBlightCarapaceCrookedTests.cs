@@ -79,7 +79,6 @@ namespace Engine.Tests
             yield break;
         }
 
-        // ---------------- Blight Lord ----------------
 
         private static BlightLordNemesisController BlightLord(GameController gc)
         {
@@ -270,7 +269,6 @@ namespace Engine.Tests
             Assert.Equal(hand, brama.Hand.NumberOfCards);
         }
 
-        // ---------------- Carapace Queen ----------------
 
         private static CarapaceQueenNemesisController Queen(GameController gc)
         {
@@ -457,7 +455,6 @@ namespace Engine.Tests
             Assert.Equal(0, mist.Charges);
         }
 
-        // ---------------- Crooked Mask ----------------
 
         private static CrookedMaskNemesisController Mask(GameController gc)
         {

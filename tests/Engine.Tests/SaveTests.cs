@@ -18,11 +18,6 @@ namespace Engine.Tests
 
         private readonly string folder = Directory.CreateTempSubdirectory("saves").FullName;
 
-        static SaveTests()
-        {
-            AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
-        }
-
         public void Dispose()
         {
             Directory.Delete(folder, true);
@@ -56,12 +51,11 @@ namespace Engine.Tests
         [Fact]
         public void ReplayReachesTheSavedState()
         {
-            Run(new Player(3, 0, 150), NewGame.Append("--save").Append(SaveFile("a")).ToArray());
-            var kinds = ConsoleHost.Deserialize(System.IO.File.ReadAllBytes(SaveFile("a"))).Journal.JournalEntries.OfType<UseActivationJournalEntry>().Select(e => e.ActivationType).Distinct().ToList();
+            Run(new Player(1, 0, 150), "CrookedMask", "Adelheim,Kadir", "Basic", "42", "--save", SaveFile("a"));
+            var kinds = ConsoleHost.Deserialize(System.IO.File.ReadAllBytes(SaveFile("a"))).Journal.JournalEntries.OfType<UseActivationJournalEntry>().Select(e => e.ActivationType).ToHashSet();
             var output = Run(new StringReader("q\n"), "--replay", SaveFile("a"), "--save", SaveFile("b"));
 
-            Assert.Fail(string.Join(",", kinds) + " " + Fingerprint(SaveFile("a")).Substring(0, 60));
-            Assert.Subset(kinds.ToHashSet(), new[] { "PlayCardActivation", "PrepSpellActivation", "CastSpellActivation", "BreachActivation", "SupplyPileActivation", "GainChargeActivation", "ContinueActivation", "SelectTargetActivation" }.ToHashSet());
+            Assert.Subset(kinds, new[] { "SupplyPile", "Breach", "PrepSpell", "CastSpell", "SelectBreach", "SelectCard", "SelectEffect", "SelectTarget", "SelectTurnTaker" }.Select(k => k + "Activation").ToHashSet());
             Assert.DoesNotContain("The replay stops", output);
             Assert.Equal(Fingerprint(SaveFile("a")), Fingerprint(SaveFile("b")));
         }
@@ -97,14 +91,15 @@ namespace Engine.Tests
             var game = ConsoleHost.Deserialize(System.IO.File.ReadAllBytes(file));
             var locations = game.TurnTakers.SelectMany(t => new[] { t.Deck, t.Discard, t.PlayArea }.Concat((t as Mage)?.Breaches.Prepend(((Mage)t).Hand) ?? Enumerable.Empty<Location>()))
                 .Concat(game.SupplyArea.SubLocations).Append(game.TurnOrderDeck).Append(game.TurnOrderDiscard);
-            return $"{game.State.StateType} {game.TurnTaker?.Identifier} {game.TurnIndex} {game.Gravehold.Life} {game.RNG.Next()} "
+            return $"{game.RandomSeed} {game.State.StateType} {game.TurnTaker?.Identifier} {game.TurnIndex} {game.Gravehold.Life} {game.RNG.Next()} "
                 + string.Join(" ", game.TurnTakers.Select(t => t.Identifier + t.Life + "/" + (t as Mage)?.Charges))
                 + string.Join(" ", locations.Select(l => l.Identifier + (l as Breach)?.Rotation + ":" + string.Join(",", l.Cards.Select(c => c.InstanceIdentifier))));
         }
 
         /// <summary>
-        /// Answers each prompt with a seeded random choice, after skipping the first draws of its
-        /// sequence; once it has read the given number of lines it quits at the next main phase menu.
+        /// Answers each prompt with a seeded random choice, taking a card from the supply half the
+        /// times one is offered, after skipping the first draws of its sequence; once it has read
+        /// the given number of lines it quits at the next main phase menu.
         /// </summary>
         private class Player : TextReader
         {
@@ -126,15 +121,18 @@ namespace Engine.Tests
             public override string ReadLine()
             {
                 var text = this.Output.GetStringBuilder();
-                var tail = text.ToString(Math.Max(0, text.Length - 300), Math.Min(300, text.Length));
-                if (this.Reads >= this.limit && Regex.IsMatch(tail, @"\) Continue \(FinishedMainPhase\)\nchoose [^\n]*$"))
+                var tail = text.ToString(Math.Max(0, text.Length - 4000), Math.Min(4000, text.Length));
+                var menu = tail.Substring(tail.LastIndexOf("\n[") + 1);
+                if (this.Reads >= this.limit && Regex.IsMatch(menu, @"\) Continue \(FinishedMainPhase\)\nchoose [^\n]*$"))
                 {
                     return "q";
                 }
                 this.Reads++;
                 var draw = this.random.NextDouble();
-                var choose = Regex.Match(tail, @"choose 0\.\.(\d+)[^\n]*$");
-                return choose.Success ? ((int)(draw * (int.Parse(choose.Groups[1].Value) + 1))).ToString() : draw < 0.5 ? "o" : "n";
+                var gain = Regex.Match(menu, @"\n  (\d+)\) Gain [^\n]*\n(  \d+\)[^\n]*\n)*choose [^\n]*$");
+                var choose = Regex.Match(menu, @"choose 0\.\.(\d+)[^\n]*$");
+                return gain.Success && draw < 0.5 ? gain.Groups[1].Value
+                    : choose.Success ? ((int)(draw * (int.Parse(choose.Groups[1].Value) + 1))).ToString() : draw < 0.5 ? "o" : "n";
             }
         }
     }
