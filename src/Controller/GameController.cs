@@ -2747,19 +2747,18 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             _activations.Remove(activation);
         }
         /// <summary>
-        /// Only activations whose state actually changed to the requested value are reported. A
-        /// non-controller source counts as each activation's own, so it leaves no lasting mark.
+        /// Only activations whose state actually changed to the requested value are reported. With
+        /// no source (a re-check of each activation's own rule) no lasting mark is left.
         /// </summary>
         public void SetActivationsEnabled(object source, IEnumerable<Activation> activations, bool setEnabled, bool isSilent)
         {
             List<Activation> enabledChangedActivations = new List<Activation>();
             if (activations.Any())
             {
-                var sourceController = source as BaseController;
                 foreach (var activation in activations)
                 {
                     bool oldValue = activation.IsEnabled;
-                    activation.SetEnabled(sourceController ?? activation, setEnabled, isSilent);
+                    activation.SetEnabled(source ?? activation, setEnabled, isSilent);
                     if (oldValue != setEnabled && oldValue != activation.IsEnabled)
                     {
                         enabledChangedActivations.Add(activation);
