@@ -22,8 +22,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         public override IEnumerator ToDiscardEffect(MageController mageResolvingEffect)
         {
-            // discard three cards
-            var coroutine = this.GameController.ActivateDiscardCardsFromHand(this, mageResolvingEffect, 3);
+            // discard three cards; the cost is not optional, so no Continue lets the mage stop early
+            var coroutine = this.GameController.ActivateDiscardCardsFromHand(this, mageResolvingEffect, 3, null, false);
             this.GameController.ExhaustCoroutine(coroutine);
             yield return this.GameController.StartCoroutine(coroutine);
         }

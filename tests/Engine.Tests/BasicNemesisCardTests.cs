@@ -64,8 +64,7 @@ namespace Engine.Tests
         {
             while (!group.IsFinished && !gc.IsGameOver)
             {
-                // an optional prompt is answered, not skipped
-                var activation = group.Activations.Where(a => a.CanBeUsedByView).OrderBy(a => a is ContinueActivation ? 1 : 0).FirstOrDefault();
+                var activation = group.Activations.FirstOrDefault(a => a.CanBeUsedByView);
                 if (activation == null)
                 {
                     break;
@@ -282,6 +281,7 @@ namespace Engine.Tests
             Assert.True(maw.OwnerLocationController.IsDiscard);
             Nemesis(gc, StateType.Draw, 1);
             Assert.True(maw.OwnerLocationController.IsPlayArea);
+            Assert.Equal(5, maw.Life);
             Assert.Equal(1, Fury(gc));
         }
 
