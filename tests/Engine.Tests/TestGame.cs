@@ -5,6 +5,10 @@ using System.Linq;
 using Handelabra.AeonsEnd.Engine;
 using Handelabra.AeonsEnd.Engine.Controller;
 using Handelabra.AeonsEnd.Engine.Model;
+using Xunit;
+
+// The engine keeps static state (the card instance counter, the definition cache), so games run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Engine.Tests
 {
