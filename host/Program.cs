@@ -20,7 +20,7 @@ namespace Handelabra.AeonsEnd.Host
     /// </summary>
     public static class ConsoleHost
     {
-        public const string Usage = "usage: dotnet run --project host -- (NEMESIS MAGE[,MAGE..] (SUPPLY1,..,SUPPLY9 | MARKETSETUP) [SEED] [DIFFICULTY] | --continue FILE | --replay FILE) [--save FILE]";
+        public const string Usage = "usage: dotnet run --project host -- (NEMESIS MAGE[,MAGE..] (SUPPLY1,..,SUPPLY9 | MARKETSETUP) [SEED] [DIFFICULTY] [--nemesis-cards ID,..] | --continue FILE | --replay FILE) [--save FILE]";
 
         private class QuitException : Exception { }
 
@@ -52,9 +52,7 @@ namespace Handelabra.AeonsEnd.Host
             savePoints.Clear();
             replay.Clear();
             answers = 0;
-            int save = Array.IndexOf(args, "--save");
-            saveFile = save >= 0 && save + 1 < args.Length ? args[save + 1] : args.Length > 1 && args[0].StartsWith("--") ? args[1] : "game.sav";
-            args = save >= 0 ? args.Take(save).Concat(args.Skip(save + 2)).ToArray() : args;
+            saveFile = TakeOption(ref args, "--save") ?? (args.Length > 1 && args[0].StartsWith("--") ? args[1] : "game.sav");
             try
             {
                 if (args.Length == 2 && (args[0] == "--continue" || args[0] == "--replay"))
@@ -112,6 +110,7 @@ namespace Handelabra.AeonsEnd.Host
         /// </summary>
         public static Game CreateGame(string[] args, out int seed)
         {
+            var nemesisCards = TakeOption(ref args, "--nemesis-cards")?.Split(',');
             if (args.Length < 3 || args.Length > 5)
             {
                 throw new ArgumentException("Wrong number of arguments.");
@@ -165,7 +164,18 @@ namespace Handelabra.AeonsEnd.Host
             {
                 throw new ArgumentException("Unknown supply card: " + card);
             }
-            return new Game(args[0], mages, supply, seed, null, difficulty);
+            return new Game(args[0], mages, supply, seed, nemesisCards, difficulty);
+        }
+
+        /// <summary>
+        /// Removes an option and its value from the arguments and returns the value, or null.
+        /// </summary>
+        private static string TakeOption(ref string[] args, string option)
+        {
+            int index = Array.IndexOf(args, option);
+            string value = index >= 0 && index + 1 < args.Length ? args[index + 1] : null;
+            args = index >= 0 ? args.Take(index).Concat(args.Skip(index + 2)).ToArray() : args;
+            return value;
         }
 
         /// <summary>

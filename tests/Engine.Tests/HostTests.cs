@@ -34,7 +34,7 @@ namespace Engine.Tests
         public void TypedChoicesPlayAWholeRoundOfMageAndNemesisTurns()
         {
             var input = string.Concat(Enumerable.Repeat("\n99\n0\n", 120));
-            var (code, output) = Run(input, "Rageborne", "Brama,Mist", "Basic", "42");
+            var (code, output) = Run(input, "Rageborne", "Brama,Mist", "Basic", "42", "--nemesis-cards", "Devastate,Needlemaw", "--save", System.IO.Path.GetTempFileName());
 
             Assert.Equal(0, code);
             foreach (var state in new[] { "StartOfTurn", "StartOfCasting", "Casting", "EndOfCasting", "Main", "StartOfDraw", "Draw", "EndOfTurn", "DetermineNextTurn" })
@@ -43,7 +43,7 @@ namespace Engine.Tests
             }
             Assert.Contains("Brama played Crystal", output);
             Assert.Contains("Rageborne draws the top card of their deck", output);
-            Assert.Contains("Rageborne played", output);
+            Assert.Contains("Rageborne played Devastate", output);
             Assert.Contains("Mist begins their turn", output);
         }
 
