@@ -514,16 +514,6 @@ namespace Handelabra.AeonsEnd.Engine.Model
             {
                 card.DeserializeModel();
             }
-
-            foreach (State state in this.TurnTakers.SelectMany(tt => tt.States).Union(new State[] { State, OverrideNextState, GameSetupState, DetermineNextTurnState }).Where(s => s != null))
-            {
-                state.DeserializeModel();
-            }
-
-            foreach (DamageTarget damageTarget in this.Nemesis.NemesisSpecificTargets.Append(Gravehold))
-            {
-                damageTarget.DeserializeModel();
-            }
         }
 
         public T FindDefinitionByIdentifier<T>(string identifier) where T : BaseDefinition, new()

@@ -32,7 +32,6 @@ namespace Engine.Tests
         private static NemesisCardController Card(GameController gc, string id) => gc.NemesisCardControllers.First(c => c.Identifier == id);
         private static int Owned(MageController m) => m.Hand.NumberOfCards + m.Deck.NumberOfCards + m.Discard.NumberOfCards + m.NumberOfPreppedSpells;
 
-        private static void Do(GameController gc, GameAction action) => TestGame.Exhaust(gc.DoAction(action));
 
         private static void Hurt(GameController gc, DamageTargetController target, int amount, MageController by = null)
         {
@@ -92,9 +91,9 @@ namespace Engine.Tests
             if (breach == null)
             {
                 breach = mage.BreachControllers.First(b => !b.IsOpen);
-                Do(gc, gc.OpenBreach(mage, breach));
+                TestGame.Do(gc, gc.OpenBreach(mage, breach));
             }
-            Do(gc, gc.PrepSpell(mage, mage, card, breach));
+            TestGame.Do(gc, gc.PrepSpell(mage, mage, card, breach));
             Assert.Contains(card, mage.PreppedSpellPlayerCardControllers);
             return card;
         }
@@ -167,7 +166,7 @@ namespace Engine.Tests
         {
             var gc = Start("Frenzy");
             var mist = Mage(gc, "Mist");
-            Do(gc, gc.OpenBreach(mist, mist.BreachControllers.First(b => !b.IsOpen)));
+            TestGame.Do(gc, gc.OpenBreach(mist, mist.BreachControllers.First(b => !b.IsOpen)));
             Nemesis(gc, StateType.Draw);
             Assert.Equal(10, Mage(gc, "Brama").Life);
             Assert.Equal(7, mist.Life);
@@ -258,7 +257,7 @@ namespace Engine.Tests
             Reach(gc, StateType.Draw);
             foreach (var t in gc.TurnOrderDeck.TurnOrderCardControllers.Where(t => t.TurnOrder == TurnOrder.Nemesis).ToList())
             {
-                Do(gc, gc.MoveCard(gc.NemesisController, t, gc.TurnOrderDiscard, MoveCardReason.Debug));
+                TestGame.Do(gc, gc.MoveCard(gc.NemesisController, t, gc.TurnOrderDiscard, MoveCardReason.Debug));
             }
             Nemesis(gc, StateType.Draw);
             Assert.Equal(4, Fury(gc));
@@ -303,7 +302,7 @@ namespace Engine.Tests
         {
             var gc = Start("Obliterate");
             var mist = Mage(gc, "Mist");
-            Do(gc, gc.OpenBreach(mist, mist.BreachControllers.First(b => !b.IsOpen)));
+            TestGame.Do(gc, gc.OpenBreach(mist, mist.BreachControllers.First(b => !b.IsOpen)));
             int hand = mist.Hand.NumberOfCards;
             int owned = Owned(mist);
             Nemesis(gc, StateType.Draw);
@@ -477,9 +476,9 @@ namespace Engine.Tests
             gc = Start("EyeOfNothing");
             Nemesis(gc, StateType.Draw);
             var mage = MageMain(gc);
-            Do(gc, gc.GainAether(mage, mage, 5));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 5));
             NotOffered(gc, "EyeOfNothing");
-            Do(gc, gc.GainAether(mage, mage, 1));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 1));
             int aether = mage.AetherTotal;
             PayToDiscard(gc, "EyeOfNothing");
             Assert.Equal(aether - 6, mage.AetherTotal);
@@ -491,8 +490,8 @@ namespace Engine.Tests
             var gc = Start("DoomAegis");
             Nemesis(gc, StateType.Draw);
             var mist = Mage(gc, "Mist");
-            Do(gc, gc.AdjustCharges(mist, mist, 3));
-            Do(gc, gc.AdjustCharges(mist, Mage(gc, "Brama"), 1));
+            TestGame.Do(gc, gc.AdjustCharges(mist, mist, 3));
+            TestGame.Do(gc, gc.AdjustCharges(mist, Mage(gc, "Brama"), 1));
             Nemesis(gc, StateType.Main);
             Nemesis(gc, StateType.Main);
             Nemesis(gc, StateType.Main);
@@ -503,7 +502,7 @@ namespace Engine.Tests
             gc = Start("DoomAegis");
             Nemesis(gc, StateType.Draw);
             var mage = MageMain(gc);
-            Do(gc, gc.GainAether(mage, mage, 7));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 7));
             PayToDiscard(gc, "DoomAegis");
             Assert.Equal(0, mage.AetherTotal);
         }
@@ -587,9 +586,9 @@ namespace Engine.Tests
             gc = Start("BloodCry");
             Nemesis(gc, StateType.Draw);
             var mage = MageMain(gc);
-            Do(gc, gc.AdjustCharges(mage, mage, 3));
+            TestGame.Do(gc, gc.AdjustCharges(mage, mage, 3));
             NotOffered(gc, "BloodCry");
-            Do(gc, gc.AdjustCharges(mage, mage, 1));
+            TestGame.Do(gc, gc.AdjustCharges(mage, mage, 1));
             PayToDiscard(gc, "BloodCry");
             Assert.Equal(0, mage.Charges);
         }

@@ -40,17 +40,17 @@ namespace Engine.Tests
         {
             var gc = TestGame.Start("Rageborne", new[] { "Brama" });
             var mage = TestGame.RunToMain(gc, "Brama");
-            TestGame.Exhaust(gc.DoAction(gc.GainAether(mage, mage, 1, AetherType.Gem)));
-            TestGame.Exhaust(gc.DoAction(gc.GainAether(mage, mage, 1)));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 1, AetherType.Gem));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 1));
             Assert.Equal(1, mage.AetherForGems);
             Assert.Equal(1, mage.AetherUnrestricted);
 
-            TestGame.Exhaust(gc.DoAction(gc.SpendAether(mage, mage, 1, new[] { AetherType.Gem })));
+            TestGame.Do(gc, gc.SpendAether(mage, mage, 1, new[] { AetherType.Gem }));
             Assert.Equal(0, mage.AetherForGems);
             Assert.Equal(1, mage.AetherUnrestricted);
 
-            TestGame.Exhaust(gc.DoAction(gc.GainAether(mage, mage, 1, AetherType.Gem)));
-            TestGame.Exhaust(gc.DoAction(gc.SpendAether(mage, mage, 2, new[] { AetherType.Spell })));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 1, AetherType.Gem));
+            TestGame.Do(gc, gc.SpendAether(mage, mage, 2, new[] { AetherType.Spell }));
             Assert.Equal(1, mage.AetherTotal);
             Assert.Equal(1, mage.AetherForGems);
         }
@@ -65,7 +65,7 @@ namespace Engine.Tests
             Assert.Equal(2, breach.FocusCost);
             Assert.Equal(4, breach.OpenCost);
 
-            TestGame.Exhaust(gc.DoAction(gc.GainAether(mage, mage, 4)));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 4));
             var focus = TestGame.Offers<BreachActivation>(gc).Single(a => a.BreachToActivate == breach);
             focus.GiveInfo(false);
             TestGame.Use(focus);
@@ -88,8 +88,8 @@ namespace Engine.Tests
             var mage = TestGame.RunToMain(gc, "Brama");
             var spark = mage.Hand.PlayerCardControllers.First(c => c.Identifier == "Spark") as SpellPlayerCardController;
 
-            TestGame.Exhaust(gc.DoAction(gc.IncreaseSpellDamage(mage, spark, 1)));
-            TestGame.Exhaust(gc.DoAction(gc.IncreaseSpellDamage(mage, spark, 1)));
+            TestGame.Do(gc, gc.IncreaseSpellDamage(mage, spark, 1));
+            TestGame.Do(gc, gc.IncreaseSpellDamage(mage, spark, 1));
 
             Assert.Equal(3, spark.Damage);
             Assert.Equal(2, spark.Card.GetPropertyInt("VortexDamageIncreaseKey", 0));

@@ -23,21 +23,16 @@ namespace Engine.Tests
             return gc.MageControllers.First(m => m.Identifier == id);
         }
 
-        private static void Do(GameController gc, GameAction action)
-        {
-            TestGame.Exhaust(gc.DoAction(action));
-        }
-
         private static NemesisCardController Play(GameController gc, string id)
         {
             var card = (NemesisCardController)Card(gc, id);
-            Do(gc, gc.PlayCard(gc.NemesisController, card));
+            TestGame.Do(gc, gc.PlayCard(gc.NemesisController, card));
             return card;
         }
 
         private static void Resolve(GameController gc, CardController card, EffectType type, MageController mage = null)
         {
-            Do(gc, gc.ResolveEffect(card, card, type, mage));
+            TestGame.Do(gc, gc.ResolveEffect(card, card, type, mage));
         }
 
         private static void Hurt(GameController gc, DamageTargetController target, int amount, IDamageSource source = null)
@@ -89,7 +84,7 @@ namespace Engine.Tests
         {
             for (int i = 0; i < times; i++)
             {
-                Do(gc, gc.NemesisUniqueAction(gc.NemesisController, 1));
+                TestGame.Do(gc, gc.NemesisUniqueAction(gc.NemesisController, 1));
             }
         }
 
@@ -100,7 +95,7 @@ namespace Engine.Tests
             var gc = Start("BlightLord");
             var bl = BlightLord(gc);
             Assert.Equal(6, bl.TaintedJadePile.NumberOfCards);
-            Do(gc, gc.Unleash(bl));
+            TestGame.Do(gc, gc.Unleash(bl));
             Assert.Equal(5, bl.TaintedJadePile.NumberOfCards);
             Assert.Equal(1, Count(Mage(gc, "Brama").Discard, "TaintedJade"));
         }
@@ -130,7 +125,7 @@ namespace Engine.Tests
             var brama = Mage(gc, "Brama");
             TestGame.Exhaust(bl.GainTaintedJades(6, brama));
             Assert.Equal(0, bl.TaintedJadePile.NumberOfCards);
-            Do(gc, gc.Unleash(bl));
+            TestGame.Do(gc, gc.Unleash(bl));
             Assert.Equal(9, brama.Life);
             Assert.Equal(6, Count(brama.Discard, "TaintedJade"));
             TestGame.RunUntil(gc, g => bl.Tokens > 0);
@@ -156,7 +151,7 @@ namespace Engine.Tests
             var bl = BlightLord(gc);
             var brama = TestGame.RunToMain(gc, "Brama");
             var jade = TestGame.GiveCard(gc, brama, "TaintedJade");
-            Do(gc, gc.GainAether(brama, brama, 2));
+            TestGame.Do(gc, gc.GainAether(brama, brama, 2));
             int life = brama.Life.Value;
             ChooseEffect(gc, 1);
             TestGame.Use(TestGame.Offers<PlayCardActivation>(gc).First(a => a.PlayerCardToPlay == jade));
@@ -164,7 +159,7 @@ namespace Engine.Tests
             Assert.Equal(0, brama.AetherTotal);
             Assert.Equal(life, brama.Life);
             jade = TestGame.GiveCard(gc, brama, "TaintedJade");
-            Do(gc, gc.DestroyCard(bl, jade, brama));
+            TestGame.Do(gc, gc.DestroyCard(bl, jade, brama));
             Assert.Equal(6, bl.TaintedJadePile.NumberOfCards);
             Assert.Equal(life - 1, brama.Life);
         }
@@ -238,7 +233,7 @@ namespace Engine.Tests
             Assert.Equal(1, BlightLord(gc).Tokens);
             var mist = Mage(gc, "Mist");
             Assert.False(card.CanResolveToDiscardEffect(mist));
-            Do(gc, gc.GainAether(mist, mist, 7));
+            TestGame.Do(gc, gc.GainAether(mist, mist, 7));
             Assert.True(card.CanResolveToDiscardEffect(mist));
             Resolve(gc, card, EffectType.ToDiscard, mist);
             Assert.Equal(0, mist.AetherTotal);
@@ -252,7 +247,7 @@ namespace Engine.Tests
             Resolve(gc, card, EffectType.Power);
             Assert.Equal(2, BlightLord(gc).Tokens);
             var mist = Mage(gc, "Mist");
-            Do(gc, gc.GainAether(mist, mist, 8));
+            TestGame.Do(gc, gc.GainAether(mist, mist, 8));
             Assert.True(card.CanResolveToDiscardEffect(mist));
         }
 
@@ -281,10 +276,10 @@ namespace Engine.Tests
             var gc = Start("CarapaceQueen");
             Assert.Equal(2, Queen(gc).HuskTrack.Count);
             Assert.All(Queen(gc).HuskTrack, h => Assert.Equal(1, h.Life));
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             Assert.Equal(4, Queen(gc).HuskTrack.Count);
             gc = Start("CarapaceQueen", Difficulty.Expert);
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             Assert.Equal(5, Queen(gc).HuskTrack.Count);
         }
 
@@ -377,7 +372,7 @@ namespace Engine.Tests
             int husks = Queen(gc).HuskTrack.Count;
             Resolve(gc, card, EffectType.Power);
             Assert.NotEqual(husks, Queen(gc).HuskTrack.Count);
-            Do(gc, gc.MoveCard(card, card, gc.NemesisController.Discard, MoveCardReason.PowerActivated));
+            TestGame.Do(gc, gc.MoveCard(card, card, gc.NemesisController.Discard, MoveCardReason.PowerActivated));
             Assert.All(Queen(gc).HuskTrack, h => Assert.Equal(1, h.MaxLife));
         }
 
@@ -449,7 +444,7 @@ namespace Engine.Tests
             Assert.Equal(8, Queen(gc).HuskTrack.Count);
             Assert.Equal(g - 5, Gravehold(gc));
             var mist = Mage(gc, "Mist");
-            Do(gc, gc.AdjustCharges(mist, mist, 4));
+            TestGame.Do(gc, gc.AdjustCharges(mist, mist, 4));
             Assert.True(card.CanResolveToDiscardEffect(mist));
             Resolve(gc, card, EffectType.ToDiscard, mist);
             Assert.Equal(0, mist.Charges);
@@ -464,7 +459,7 @@ namespace Engine.Tests
         private static CorruptionCardController Corrupt(GameController gc, MageController mage, string id)
         {
             var corruption = (CorruptionCardController)Card(gc, id);
-            Do(gc, gc.MoveCard(gc.NemesisController, corruption, mage.Hand, MoveCardReason.GainCard));
+            TestGame.Do(gc, gc.MoveCard(gc.NemesisController, corruption, mage.Hand, MoveCardReason.GainCard));
             corruption.OwnerMage = mage;
             return corruption;
         }
@@ -499,12 +494,12 @@ namespace Engine.Tests
             Assert.Equal(11, mask.CorruptionDeck.NumberOfCards);
             var brama = TestGame.RunToMain(gc, "Brama");
             int cards = brama.Deck.NumberOfCards + brama.Discard.NumberOfCards;
-            Do(gc, gc.Unleash(mask));
+            TestGame.Do(gc, gc.Unleash(mask));
             Assert.Equal(cards + 1, brama.Deck.NumberOfCards);
             Assert.Equal(1, CorruptionsIn(brama.Deck));
             TestGame.Exhaust(mask.CrookedMaskGainCorruption(Mage(gc, "Mist").Discard, 10));
             int g = Gravehold(gc);
-            Do(gc, gc.Unleash(mask));
+            TestGame.Do(gc, gc.Unleash(mask));
             Assert.Equal(g - 2, Gravehold(gc));
         }
 
@@ -660,7 +655,7 @@ namespace Engine.Tests
             var gc = Start("CrookedMask");
             var brama = TestGame.RunToMain(gc, "Brama");
             var crystal = brama.Hand.CardControllers.First(c => c.Identifier == "Crystal");
-            Do(gc, gc.MoveCard(brama, crystal, brama.Discard, MoveCardReason.DiscardPlayerCard));
+            TestGame.Do(gc, gc.MoveCard(brama, crystal, brama.Discard, MoveCardReason.DiscardPlayerCard));
             int life = brama.Life.Value;
             ResolveCorruption(gc, "Contagion");
             Assert.Equal(life - 1, brama.Life);

@@ -33,13 +33,13 @@ namespace Engine.Tests
         public void PrinceUnleashDevoursCheapestPileThenHitsGraveholdButNeverTheDevouredPile()
         {
             var gc = Game("PrinceOfGluttons");
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             Assert.Equal(2, Pile(gc, "BuriedLight").NumberOfCards);
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             Assert.Equal(0, Pile(gc, "BuriedLight").NumberOfCards);
             Assert.Equal(8, Devoured(gc).NumberOfCards);
             Assert.Equal(28, gc.GraveholdController.Life);
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             Assert.Equal(11, Devoured(gc).NumberOfCards);
         }
 
@@ -49,7 +49,7 @@ namespace Engine.Tests
             var gc = TestGame.Start("PrinceOfGluttons", new[] { "Brama", "Mist", "Jian" }, nemesisCards: new[] { "Gorge" },
                 supply: new[] { "AmethystShard", "BurningOpal", "CloudedSapphire", "SpectralEcho", "ArcaneNexus", "Blaze", "BuriedLight", "BlastingStaff", "BottledVortex" });
             Picks(gc, 1);
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             Assert.Equal(new[] { 5, 3 }, new[] { Pile(gc, "BuriedLight").NumberOfCards, Pile(gc, "SpectralEcho").NumberOfCards }.OrderByDescending(n => n));
         }
 
@@ -166,7 +166,7 @@ namespace Engine.Tests
             Assert.Equal(26, gc.GraveholdController.Life);
             var mage = gc.MageControllers.First();
             Assert.False(card.CanResolveToDiscardEffect(mage));
-            Do(gc, gc.AdjustAetherAmount(mage, mage, 8, null));
+            TestGame.Do(gc, gc.AdjustAetherAmount(mage, mage, 8, null));
             Assert.True(card.CanResolveToDiscardEffect(mage));
             TestGame.Exhaust(card.ToDiscardEffect(mage));
             Assert.Equal(0, mage.AetherTotal);
@@ -181,7 +181,7 @@ namespace Engine.Tests
             var gc = Game("Rageborne");
             Assert.Equal(1, gc.NemesisController.Tokens);
             Assert.Equal(3, ((RageborneNemesisController)gc.NemesisController).StrikeDeck.NumberOfCards);
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             Assert.Equal(2, gc.NemesisController.Tokens);
         }
 
@@ -194,7 +194,7 @@ namespace Engine.Tests
             var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, nemesisCards: new[] { "Devastate" }, difficulty: difficulty);
             for (int i = 0; i < unleashes; i++)
             {
-                Do(gc, gc.Unleash(gc.NemesisController));
+                TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             }
             TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.EndOfTurn) && g.StateController.OwnerTurnTakerController.IsNemesis);
             Assert.Equal(fury, gc.NemesisController.Tokens);
@@ -206,9 +206,9 @@ namespace Engine.Tests
         public void CleaveStrikes()
         {
             var gc = Game("Rageborne", "Cleave");
-            Do(gc, gc.Unleash(gc.NemesisController));
-            Do(gc, gc.Unleash(gc.NemesisController));
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             Play(gc, "Cleave");
             Assert.Equal(1, Strikes(gc));
             Assert.Equal(1, gc.NemesisController.Tokens);
@@ -258,7 +258,7 @@ namespace Engine.Tests
         public void ProvokerHitsGraveholdForFury()
         {
             var gc = Game("Rageborne", "Provoker");
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             var card = Play(gc, "Provoker");
             Resolve(gc, card, EffectType.Persistent);
             Assert.Equal(28, gc.GraveholdController.Life);
@@ -277,9 +277,9 @@ namespace Engine.Tests
             Prep(gc, 0, "Spark", aligned ? unleashes % 4 + 1 : 1);
             for (int i = 1; i < unleashes; i++)
             {
-                Do(gc, gc.NemesisUniqueAction(gc.NemesisController));
+                TestGame.Do(gc, gc.NemesisUniqueAction(gc.NemesisController));
             }
-            Do(gc, gc.Unleash(gc.NemesisController));
+            TestGame.Do(gc, gc.Unleash(gc.NemesisController));
             Assert.Equal(unleashes % 4 + 1, gc.NemesisController.Tokens);
             Assert.Equal(gravehold, gc.GraveholdController.Life);
             Assert.Equal(prepped, gc.MageControllers.First().NumberOfPreppedSpells);
@@ -294,10 +294,10 @@ namespace Engine.Tests
         {
             var gc = TestGame.Start("WaywardOne", new[] { "Brama", "Mist" }, nemesisCards: new[] { "BlinkingTerror", "Devastate" }, difficulty: difficulty);
             DamageTargetController victim = target == "WaywardOne" ? gc.NemesisController : Play(gc, target);
-            Do(gc, gc.NemesisUniqueAction(gc.NemesisController, alignment));
+            TestGame.Do(gc, gc.NemesisUniqueAction(gc.NemesisController, alignment));
             var mage = gc.MageControllers.First();
             var spell = Prep(gc, 0, "Blaze", 4);
-            Do(gc, gc.OpenBreach(mage, mage.BreachControllers.First(b => b.Number == 4)));
+            TestGame.Do(gc, gc.OpenBreach(mage, mage.BreachControllers.First(b => b.Number == 4)));
             TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Casting) && g.MageController == mage);
             int life = victim.Life.Value;
             var cast = TestGame.Offers<CastSpellActivation>(gc).Single();
@@ -323,7 +323,7 @@ namespace Engine.Tests
         {
             var gc = Game("WaywardOne", "BlinkingTerror");
             var mage = gc.MageControllers.First();
-            Do(gc, gc.AdjustCharges(mage, mage, 1));
+            TestGame.Do(gc, gc.AdjustCharges(mage, mage, 1));
             var card = Play(gc, "BlinkingTerror");
             Picks(gc, choice);
             Resolve(gc, card, EffectType.Persistent);
@@ -419,21 +419,16 @@ namespace Engine.Tests
             return TestGame.Start(nemesis, new[] { "Brama", "Mist" }, nemesisCards: cards.Length > 0 ? cards : new[] { "Devastate" });
         }
 
-        private static void Do(GameController gc, GameAction action)
-        {
-            TestGame.Exhaust(gc.DoAction(action));
-        }
-
         private static NemesisCardController Play(GameController gc, string id)
         {
             var card = (NemesisCardController)gc.FindCardController(c => c.Identifier == id);
-            Do(gc, gc.PlayCard(gc.NemesisController, card));
+            TestGame.Do(gc, gc.PlayCard(gc.NemesisController, card));
             return card;
         }
 
         private static void Resolve(GameController gc, NemesisCardController card, EffectType type)
         {
-            Do(gc, gc.ResolveEffect(card, card, type));
+            TestGame.Do(gc, gc.ResolveEffect(card, card, type));
         }
 
         private static int Strikes(GameController gc)
@@ -444,9 +439,9 @@ namespace Engine.Tests
         private static void AssertDiscardCost(GameController gc, NemesisCardController card, int aether)
         {
             var mage = gc.MageControllers.First();
-            Do(gc, gc.AdjustAetherAmount(mage, mage, aether - 1, null));
+            TestGame.Do(gc, gc.AdjustAetherAmount(mage, mage, aether - 1, null));
             Assert.False(card.CanResolveToDiscardEffect(mage));
-            Do(gc, gc.AdjustAetherAmount(mage, mage, 1, null));
+            TestGame.Do(gc, gc.AdjustAetherAmount(mage, mage, 1, null));
             Assert.True(card.CanResolveToDiscardEffect(mage));
             TestGame.Exhaust(card.ToDiscardEffect(mage));
             Assert.Equal(0, mage.AetherTotal);
@@ -459,7 +454,7 @@ namespace Engine.Tests
         {
             var owner = gc.MageControllers.ElementAt(mage);
             var spell = (SpellPlayerCardController)gc.FindPlayerCardControllers(c => c.Identifier == id && !c.OwnerLocationController.IsBreach).OrderBy(c => c.OwnerMageController == owner ? 0 : 1).First();
-            Do(gc, gc.MoveCard(owner, spell, owner.BreachControllers.First(b => b.Number == breach), MoveCardReason.PrepSpell));
+            TestGame.Do(gc, gc.MoveCard(owner, spell, owner.BreachControllers.First(b => b.Number == breach), MoveCardReason.PrepSpell));
             return spell;
         }
 
@@ -478,7 +473,7 @@ namespace Engine.Tests
             var mage = gc.MageControllers.Last();
             foreach (var card in pile.CardControllers.ToList())
             {
-                Do(gc, gc.MoveCard(mage, card, mage.Discard, MoveCardReason.GainCard));
+                TestGame.Do(gc, gc.MoveCard(mage, card, mage.Discard, MoveCardReason.GainCard));
             }
         }
 

@@ -72,7 +72,6 @@ namespace Engine.Tests
             yield break;
         }
 
-        private static void Do(GameController gc, GameAction action) => TestGame.Exhaust(gc.DoAction(action));
         private static int Life(GameController gc) => gc.NemesisController.Life.Value;
 
         [Fact]
@@ -119,7 +118,7 @@ namespace Engine.Tests
 
         private static void Focus(GameController gc, MageController mage, BreachController breach)
         {
-            Do(gc, gc.GainAether(mage, mage, breach.FocusCost.Value));
+            TestGame.Do(gc, gc.GainAether(mage, mage, breach.FocusCost.Value));
             var focus = TestGame.Offers<BreachActivation>(gc).First(a => a.BreachToActivate == breach);
             focus.GiveInfo(false);
             TestGame.Use(focus);
@@ -158,7 +157,7 @@ namespace Engine.Tests
             TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Casting) && g.MageController == mage);
             TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Main) && g.MageController == mage);
             var opal = TestGame.GiveCard(gc, mage, "BurningOpal");
-            foreach (var gem in new[] { crystal, opal }) { Do(gc, gc.MoveCard(mage, gem, mage.PlayArea, MoveCardReason.MoveCardToHand)); }
+            foreach (var gem in new[] { crystal, opal }) { TestGame.Do(gc, gc.MoveCard(mage, gem, mage.PlayArea, MoveCardReason.MoveCardToHand)); }
             Answer(gc, Pick<SelectCardActivation>(s => s.GiveInfo(opal)));
             TestGame.Use(TestGame.Offers<WhilePreppedActivation>(gc).Single(a => a.SpellWithEffect == spell));
             Assert.True(opal.OwnerLocationController.IsHand);
@@ -181,7 +180,7 @@ namespace Engine.Tests
             Assert.Equal(life - 6, Life(gc));
 
             TestGame.RunToMain(gc, "Brama");
-            Do(gc, gc.GainAether(mage, mage, 3));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 3));
             var ally = gc.MageControllers.First(m => m != mage);
             var buy = TestGame.Offers<SupplyPileActivation>(gc).First(a => a.PlayerCardToGain?.Identifier == "Blaze");
             buy.GiveInfo(ally.Discard);
@@ -269,8 +268,8 @@ namespace Engine.Tests
             var spell = Prep(gc, mage, "Flare");
             TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Casting) && g.MageController == mage);
             var top = gc.TurnOrderCards.First(c => (c.TurnOrder == TurnOrder.Nemesis) == nemesisOnTop);
-            Do(gc, gc.MoveCard(mage, top, gc.TurnOrderDiscard, MoveCardReason.ReturnOrReplaceCard));
-            Do(gc, gc.MoveCard(mage, top, gc.TurnOrderDeck, MoveCardReason.ReturnOrReplaceCard));
+            TestGame.Do(gc, gc.MoveCard(mage, top, gc.TurnOrderDiscard, MoveCardReason.ReturnOrReplaceCard));
+            TestGame.Do(gc, gc.MoveCard(mage, top, gc.TurnOrderDeck, MoveCardReason.ReturnOrReplaceCard));
             Assert.Same(top, gc.TurnOrderDeck.TopCard);
             int life = Life(gc);
             var cast = TestGame.Offers<CastSpellActivation>(gc).First(a => a.SpellToCast == spell);
@@ -316,7 +315,7 @@ namespace Engine.Tests
             Assert.Equal(1, spell.Durability);
             Assert.True(spell.OwnerLocationController.IsDiscard);
             TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Main) && g.MageController == mage);
-            Do(gc, gc.MoveCard(mage, spell, mage.Hand, MoveCardReason.MoveCardToHand));
+            TestGame.Do(gc, gc.MoveCard(mage, spell, mage.Hand, MoveCardReason.MoveCardToHand));
             Prep(gc, mage, spell);
             Cast(gc, mage, spell);
             Assert.False(spell.OwnerLocationController.IsDiscard);
@@ -358,7 +357,7 @@ namespace Engine.Tests
         {
             var gc = Start(out var mage, "Brama", "PhoenixFlame");
             var spell = Prep(gc, mage, "PhoenixFlame");
-            if (charged) { Do(gc, gc.AdjustCharges(mage, mage, 1)); }
+            if (charged) { TestGame.Do(gc, gc.AdjustCharges(mage, mage, 1)); }
             int life = Life(gc);
             Cast(gc, mage, spell, a => a is SpendChargesActivation);
             Assert.Equal(life - (charged ? 4 : 2), Life(gc));
@@ -395,7 +394,7 @@ namespace Engine.Tests
         {
             var gc = Start(out var mage, "Brama", "ScryingBolt");
             var spell = Prep(gc, mage, "ScryingBolt");
-            Do(gc, gc.AdjustCharges(mage, mage, 1));
+            TestGame.Do(gc, gc.AdjustCharges(mage, mage, 1));
             TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Casting) && g.MageController == mage);
             var cards = gc.NemesisController.Deck.CardControllers.Reverse().Take(2).ToList();
             var deck = gc.NemesisController.Deck.NumberOfCards;
@@ -423,9 +422,9 @@ namespace Engine.Tests
             mage.OrderedBreachControllers.ElementAt(1).PerformOpenBreach();
             var whip = Prep(gc, mage, "WildfireWhip");
             var blaze = Prep(gc, mage, "Blaze", 1);
-            Do(gc, gc.GainAether(mage, mage, 1));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 1));
             Assert.DoesNotContain(TestGame.Offers<CastSpellActivation>(gc), a => a.SpellToCast == blaze);
-            Do(gc, gc.GainAether(mage, mage, 2));
+            TestGame.Do(gc, gc.GainAether(mage, mage, 2));
             var cast = TestGame.Offers<CastSpellActivation>(gc).First(a => a.SpellToCast == blaze);
             int life = Life(gc);
             cast.GiveInfo(cast.FindValidDamageTargets().First(t => t.IsNemesis));

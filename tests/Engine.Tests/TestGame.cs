@@ -44,6 +44,11 @@ namespace Engine.Tests
             }
         }
 
+        public static void Do(GameController gc, GameAction action)
+        {
+            Exhaust(gc.DoAction(action));
+        }
+
         public static void Use(Activation activation)
         {
             Exhaust(activation.Proceed());
