@@ -214,6 +214,21 @@ namespace Engine.Tests
             Assert.Equal(1, gc.NemesisController.Tokens);
         }
 
+        [Theory]
+        [InlineData("RageStrikeOne", 26, 10)]
+        [InlineData("RageStrikeTwo", 30, 6)]
+        [InlineData("RageStrikeThree", 22, 10)]
+        public void AStrikeHurtsByTheFury(string strike, int gravehold, int mage)
+        {
+            var gc = Game("Rageborne");
+            var rageborne = (RageborneNemesisController)gc.NemesisController;
+            TestGame.Exhaust(gc.AdjustNemesisTokens(rageborne, 3, null, true));
+            rageborne.StrikeDeck.Location.SetTopCard(rageborne.StrikeDeck.CardControllers.First(c => c.Identifier == strike).Card);
+            TestGame.Exhaust(rageborne.RageborneStrike());
+            Assert.Equal(gravehold, gc.GraveholdController.Life);
+            Assert.Equal(mage, gc.MageControllers.First().Life);
+        }
+
         [Fact]
         public void AvatarOfWrathStrikesEachTurn()
         {

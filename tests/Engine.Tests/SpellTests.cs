@@ -247,7 +247,7 @@ namespace Engine.Tests
         }
 
         [Fact]
-        public void FeralLightningAloneGoesIntoAClosedBreach()
+        public void FeralLightningAloneGoesIntoAClosedBreachAndDealsItsDamage()
         {
             var gc = Start(out var mage, "Brama", "FeralLightning");
             var closed = mage.OrderedBreachControllers.ElementAt(2);
@@ -255,7 +255,9 @@ namespace Engine.Tests
             Assert.False(TestGame.Offers<PrepSpellActivation>(gc).First(a => a.SpellToPrep == blaze).IsValidBreachPlacement(closed));
             var spell = Prep(gc, mage, "FeralLightning", 2);
             Assert.False(closed.IsOpen);
+            int life = Life(gc);
             Cast(gc, mage, spell);
+            Assert.Equal(life - 2, Life(gc));
             Assert.True(spell.OwnerLocationController.IsDiscard);
         }
 
