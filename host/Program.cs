@@ -29,7 +29,7 @@ namespace Handelabra.AeonsEnd.Host
         private static GameController gc;
 
         /// <summary>
-        /// Where each suggested save is written: the --save FILE, else the file continued or replayed, else game.sav.
+        /// Where each suggested save is written: the --save FILE, else the file continued, else game.sav.
         /// </summary>
         private static string saveFile;
 
@@ -52,15 +52,17 @@ namespace Handelabra.AeonsEnd.Host
             savePoints.Clear();
             replay.Clear();
             answers = 0;
-            saveFile = TakeOption(ref args, "--save") ?? (args.Length > 1 && args[0].StartsWith("--") ? args[1] : "game.sav");
+            saveFile = TakeOption(ref args, "--save") ?? (args.Length > 1 && args[0] == "--continue" ? args[1] : "game.sav");
             try
             {
                 if (args.Length == 2 && (args[0] == "--continue" || args[0] == "--replay"))
                 {
-                    game = Deserialize(File.ReadAllBytes(args[1]));
+                    savePoints.Add((File.ReadAllBytes(args[1]), 0));
+                    game = Deserialize(savePoints[0].Data);
                     continuing = args[0] == "--continue";
                     if (!continuing)
                     {
+                        savePoints.Clear();
                         replay.AddRange(game.Journal.JournalEntries.OfType<UseActivationJournalEntry>());
                         game = new Game(game, true);
                     }
@@ -99,6 +101,7 @@ namespace Handelabra.AeonsEnd.Host
                 {
                     game = Deserialize(savePoints[savePoints.Count - 1].Data);
                     savePoints[savePoints.Count - 1] = (savePoints[savePoints.Count - 1].Data, answers);
+                    File.WriteAllBytes(saveFile, savePoints[savePoints.Count - 1].Data);
                     replay.Clear();
                     continuing = true;
                 }
@@ -358,7 +361,7 @@ namespace Handelabra.AeonsEnd.Host
             Status();
             for (int i = 0; i < usable.Count; i++)
             {
-                Console.WriteLine($"  {i}) {usable[i].ToFriendlyString()}{(usable[i].IsOptional ? "" : " [required]")}");
+                Console.WriteLine($"  {i}) {usable[i].ToFriendlyString()}{About(usable[i])}{(usable[i].IsOptional ? "" : " [required]")}");
             }
             var activation = usable[Pick(usable.Count, false)];
             if (Configure(activation))
@@ -425,7 +428,7 @@ namespace Handelabra.AeonsEnd.Host
                     var destinations = pile.DestinationChoices.ToList();
                     for (int i = 0; i < destinations.Count; i++)
                     {
-                        Console.WriteLine($"    {i}) {destinations[i].Title}");
+                        Console.WriteLine($"    {i}) {Label(destinations[i])}");
                     }
                     pile.GiveInfo(destinations[Pick(destinations.Count, false)]);
                     return true;
@@ -437,6 +440,16 @@ namespace Handelabra.AeonsEnd.Host
         private static string Label(BaseController controller)
         {
             return controller is BreachController breach ? breach.ToFriendlyString() : controller.Title;
+        }
+
+        /// <summary>
+        /// Tells apart choices that read alike: the breach of a spell to cast, or whose cards an effect is about.
+        /// </summary>
+        private static string About(Activation activation)
+        {
+            var breach = (activation as CastSpellActivation)?.SpellToCast.OwnerBreachController;
+            var cards = (activation as SelectEffectActivation)?.AssociatedCards;
+            return breach != null ? $" ({Label(breach)})" : cards != null ? $" ({string.Join(", ", cards.Select(c => c.OwnerTurnTakerController.Title + "'s " + c.Title))})" : "";
         }
 
         private static void Status()

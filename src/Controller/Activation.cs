@@ -507,9 +507,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 				if (entry.Destination != null)
 				{
 					// Picks the first location with the same owner and location type. A location
-					// without an owner would throw here on OwnerTurnTakerController.
+					// without an owner, such as a destroyed breach, is passed over.
 					locationController = this.GameController.LocationControllers.Values.FirstOrDefault(l => 
-						l.OwnerTurnTakerController.Identifier == entry.Destination.OwnerTurnTaker.Identifier
+						l.OwnerTurnTakerController?.Identifier == entry.Destination.OwnerTurnTaker.Identifier
 						&& l.LocationType == entry.Destination.LocationType
 					);
 				}

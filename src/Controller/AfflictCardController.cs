@@ -26,7 +26,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 						// after all the corruption has been added.
 						IEnumerable<MageController> mages = from st in storedResults
 												 select st.SelectedTurnTaker as MageController into mc
-												 where mc.CanGainLife
+												 where mc != null && mc.CanGainLife
 												 select mc;
 						foreach (MageController mage in mages) {
 								IEnumerator healCoroutine = GameController.DoAction (GameController.GainLife (this, mage, 1), true, true);

@@ -83,9 +83,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             if(spellToCast == this)
             {
-                // A preview passes false because the cast has not been journaled yet, so the
-                // preview matches the real cast.
-                return GetOtherBlazeCount(activation?.MageToCastSpell, false);
+                // During the cast this cast is already journaled, so it is taken off once.
+                return GetOtherBlazeCount(activation?.MageToCastSpell, duringCast);
             }
             return base.AskForDamageAdjustmentAmount(damageAmount, spellToCast, target, activation, duringCast, assumeMaximumPossible);
         }

@@ -56,6 +56,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             var coroutine = GameController.ActivateSelectEffect(this, new Effect[] { loseCharge, dealDamage });
             GameController.ExhaustCoroutine(coroutine);
             yield return GameController.StartCoroutine(coroutine);
+            coroutine = base.PersistentEffect();
+            GameController.ExhaustCoroutine(coroutine);
+            yield return GameController.StartCoroutine(coroutine);
         }
     }
 }

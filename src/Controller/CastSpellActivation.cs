@@ -171,6 +171,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			ExhaustCoroutine(coroutine);
 			yield return StartCoroutine(coroutine);
 		    IsCastingSpell = false;
+		    EnableSelf();
 
 			// The activation ends when the spell is not in a breach or this was the final cast,
 			// and delayed targeting is not still pending.

@@ -836,9 +836,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 }
                 if(StateController.IsMain && StateController.OwnerNemesisController != null)
                 {
-                    // On a nemesis main phase, a save is suggested only when nothing is pending
-                    // and no activation triggered the check.
-                    return !Activations.Any() && sourceActivation == null;
+                    // On a nemesis main phase, a save is suggested only when nothing is pending,
+                    // no action is still resolving and no activation triggered the check.
+                    return !Activations.Any() && sourceActivation == null && !_unresolvedGameActions.Any();
                 }
                 // Otherwise a save is suggested only for an enabled Continue from the current mage
                 // state, and only when the triggering activation is no longer waiting.
@@ -2282,7 +2282,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// A null count reveals the whole location. If a deck runs short, its discard pile is moved
         /// in and the shortfall is revealed. Example: 3 requested with 1 in the deck reveals 1,
         /// refills, then reveals 2. Card knowledge is assessed once at the end rather than per
-        /// reveal action.
+        /// reveal action. The nemesis deck never refills.
         /// </summary>
         public IEnumerator RevealTopCardsOfLocation(BaseController source, LocationController location, int? numberOfCards = 1, List<RevealCardsAction> storedResults = null, bool hasFollowUpAction = false, bool shouldAssessCardKnowledge = true)
         {
@@ -2308,7 +2308,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             }
             // Null when the count is null, because arithmetic on a null int? gives null.
             int? revealsRemaining = numberOfCards - cardsToReveal.Count();
-            if (location.IsDeck && ((!revealsRemaining.HasValue && !cardsToReveal.Any()) || (revealsRemaining != null && revealsRemaining > 0)))
+            if (location.IsDeck && location != NemesisController.Deck && ((!revealsRemaining.HasValue && !cardsToReveal.Any()) || (revealsRemaining != null && revealsRemaining > 0)))
             {
                 LocationController discard;
                 // The turn order deck refills from its own discard and is shuffled. A player deck

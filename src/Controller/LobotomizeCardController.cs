@@ -40,8 +40,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		private IEnumerator DevourResponse()
 		{
 			var storedResults = new List<SelectCardActivation>();
-			// Any spell pile is eligible whatever its cost, so players always pick among all of
-			// them.
+			// Any spell pile but the Devoured Pile is eligible whatever its cost, so players always
+			// pick among all of them.
 			var supplies = this.GameController.GetSupplyPiles((LocationController l) => l.TopCard != null && l.TopCard.IsPlayerCard && l.TopCard.ToPlayerCard().IsSpell && l != PrinceOfGluttons.DevouredPile);
 			var cards = supplies.Select((LocationController l) => l.TopCard);
 			var decisionRoutine = this.GameController.ActivateSelectCard(this, storedResults, cards, SelectCardReason.NemesisUnique, null, false, 3);

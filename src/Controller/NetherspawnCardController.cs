@@ -35,6 +35,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			coroutine = base.GameController.DealDamage(this, this, 4, GraveholdController, null, null, null);
 			base.GameController.ExhaustCoroutine(coroutine);
 			yield return base.GameController.StartCoroutine(coroutine);
+			coroutine = base.PersistentEffect();
+			base.GameController.ExhaustCoroutine(coroutine);
+			yield return base.GameController.StartCoroutine(coroutine);
 		}
 		
 		public override int? AskForSetDamageAmount(int? damageAmount = null, SpellPlayerCardController spellToCast = null, DamageTargetController target = null)

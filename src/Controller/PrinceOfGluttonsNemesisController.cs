@@ -93,9 +93,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 // picks drop out and newly exposed top cards become choosable.
                 for (int i = 0; i < 9; i++)
                 {
-                    // This includes the Devoured Pile, so a card can be picked from it and moved
-                    // back onto the same pile.
-                    var nonEmptyPiles = this.GameController.GetSupplyPiles(l => l.TopCard != null && l.TopCard.IsPlayerCard);
+                    var nonEmptyPiles = this.GameController.GetSupplyPiles(l => l != this.DevouredPile && l.TopCard != null && l.TopCard.IsPlayerCard);
                     IEnumerator selectCard = this.GameController.SelectCardsAndDoAction(this, nonEmptyPiles.Select(l => l.TopCard).ToList(),
                         (CardController card) =>
                         {

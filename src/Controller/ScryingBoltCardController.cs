@@ -115,6 +115,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 GameController.ExhaustCoroutine(spellCoroutine);
                 yield return GameController.StartCoroutine(spellCoroutine);
             }
+            ClearProperty("MageCastingFlag");
         }
 
         /// <summary>
@@ -127,7 +128,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             {
                 // The identifier saved at cast time finds the same mage again.
                 var mage = FindMageController(m => m.Identifier == MageCastingFlag);
-                var revealedCards = GameController.RevealArea.CardControllers.ToList();
+                var revealedCards = GameController.RevealArea.CardControllers.Reverse().ToList();
                 return SelectAndReturnCards(mage, revealedCards, true);
             }
 

@@ -27,6 +27,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                                                          tt => tt.Deck);
             this.GameController.ExhaustCoroutine(coroutine);
             yield return this.GameController.StartCoroutine(coroutine);
+            coroutine = base.PersistentEffect();
+            this.GameController.ExhaustCoroutine(coroutine);
+            yield return this.GameController.StartCoroutine(coroutine);
         }
     }
 }

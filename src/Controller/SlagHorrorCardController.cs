@@ -31,6 +31,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             coroutine = this.GameController.DoAction(action);
             this.GameController.ExhaustCoroutine(coroutine);
             yield return this.GameController.StartCoroutine(coroutine);
+            coroutine = base.PersistentEffect();
+            this.GameController.ExhaustCoroutine(coroutine);
+            yield return this.GameController.StartCoroutine(coroutine);
         }
 
         private IEnumerator GainJadeResponse(MageController mage)

@@ -35,6 +35,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 this.GameController.ExhaustCoroutine(coroutine);
                 yield return this.GameController.StartCoroutine(coroutine);
             }
+            coroutine = base.PersistentEffect();
+            this.GameController.ExhaustCoroutine(coroutine);
+            yield return this.GameController.StartCoroutine(coroutine);
         }
     }
 }

@@ -92,6 +92,7 @@ namespace Handelabra.AeonsEnd.Engine.Model
         public int InitialSupplyRelicCount { get; private set; }
         private List<string> _allowedSupplyIdentifiers;
         public IEnumerable<string> AllowedSupplyIdentifiers { get { return _allowedSupplyIdentifiers; } }
+        public IEnumerable<string> NemesisCardIdentifiers { get; private set; }
 
         /// <summary>
         /// Whether the game has an ending result.
@@ -186,10 +187,9 @@ namespace Handelabra.AeonsEnd.Engine.Model
             // current random state.
             var randomizer = useSameRandomizer ? game.InitialRNG : null;
 
-            // Distinct stops duplicate piles from being copied. Nemesis card identifiers are not
-            // carried over, so the nemesis deck is rebuilt from its definition.
+            // Distinct stops duplicate piles from being copied.
             CreateGame(game.Nemesis.Identifier, game.Mages.Select(m => m.Identifier), game.GetSupplyPileLocations().Select(l=>l.Identifier).Distinct(),
-                game.RandomSeed, null, game.GameDifficulty, randomizer,
+                game.RandomSeed, game.NemesisCardIdentifiers, game.GameDifficulty, randomizer,
                     allowedBasicCardIdentifiers, allowedSupplyIdentifiers);
         }
         /// <summary>
@@ -211,6 +211,7 @@ namespace Handelabra.AeonsEnd.Engine.Model
         {
             this.SavedModelVersion = CurrentModelVersion;
             this.SavedAchievementSupportVersion = 3;
+            this.NemesisCardIdentifiers = nemesisCardIdentifiers?.ToList();
 
             // reset this counter at the start of every game so that instance IDs for specific instances of cards are
             // predictable across all games
@@ -390,12 +391,12 @@ namespace Handelabra.AeonsEnd.Engine.Model
             // nemesis get cards.
             this.AddTurnOrderCards(TurnOrder.MageOne, Mages.ElementAt(0), 1);
             // Every mage count gives four mage-side cards plus two nemesis cards, six in total.
-            // One mage gets three MageOne cards, and two mages get two cards each. Three mages
+            // One mage gets four MageOne cards, and two mages get two cards each. Three mages
             // share a Wild card.
             if (this.NumberOfMages == 1)
             {
                 this.AddTurnOrderCards(TurnOrder.MageOne, Mages.ElementAt(0), 1);
-                this.AddTurnOrderCards(TurnOrder.MageOne, Mages.ElementAt(0), 1);
+                this.AddTurnOrderCards(TurnOrder.MageOne, Mages.ElementAt(0), 2);
             }
             else if (this.NumberOfMages == 2)
             {

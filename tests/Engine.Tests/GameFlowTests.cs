@@ -20,7 +20,7 @@ namespace Engine.Tests
         private static readonly string[] Two = { "Brama", "Mist" };
 
         [Theory]
-        [InlineData(1, "MageOne,MageOne,MageOne,Nemesis,Nemesis")]
+        [InlineData(1, "MageOne,MageOne,MageOne,MageOne,Nemesis,Nemesis")]
         [InlineData(2, "MageOne,MageOne,MageTwo,MageTwo,Nemesis,Nemesis")]
         [InlineData(3, "MageOne,MageThree,MageTwo,Nemesis,Nemesis,Wild")]
         [InlineData(4, "MageFour,MageOne,MageThree,MageTwo,Nemesis,Nemesis")]

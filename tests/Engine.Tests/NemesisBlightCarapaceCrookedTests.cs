@@ -539,6 +539,16 @@ namespace Engine.Tests
         }
 
         [Fact]
+        public void AfflictEndsTheGameWhenGraveholdFallsDuringIt()
+        {
+            var gc = Start("CrookedMask", null, "Afflict");
+            TestGame.Exhaust(Mask(gc).CrookedMaskGainCorruption(Mage(gc, "Mist").Discard, 11));
+            Hurt(gc, gc.GraveholdController, Gravehold(gc) - 4);
+            Play(gc, "Afflict");
+            Assert.Equal(EndingResult.LoseGraveholdDestroyed, gc.GameOverEndingResult);
+        }
+
+        [Fact]
         public void BedlamSageHealsGraveholdAndHurtsTheHealthiest()
         {
             var gc = Start("CrookedMask", null, "BedlamSage");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Handelabra.AeonsEnd.Engine;
 using Handelabra.AeonsEnd.Engine.Controller;
+using Handelabra.AeonsEnd.Engine.Model;
 using Xunit;
 
 namespace Engine.Tests
@@ -26,6 +27,18 @@ namespace Engine.Tests
         public void PrinceSetupDevoursNineMoreOnExpert()
         {
             var gc = TestGame.Start("PrinceOfGluttons", new[] { "Brama", "Mist" }, nemesisCards: new[] { "Gorge" }, difficulty: Difficulty.Expert);
+            Assert.Equal(12, Devoured(gc).NumberOfCards);
+        }
+
+        [Fact]
+        public void PrinceExpertSetupDoesNotOfferTheDevouredPile()
+        {
+            var gc = new GameController(new Game("PrinceOfGluttons", new[] { "Brama", "Mist" }, TestGame.Supply, 1, new[] { "Gorge" }, Difficulty.Expert));
+            gc.ExhaustCoroutine = TestGame.Exhaust;
+            gc.StartCoroutine = c => null;
+            // Three gem picks, then the tenth pile: the Devoured Pile, were it offered.
+            Picks(gc, 0, 0, 0, 9);
+            TestGame.Exhaust(gc.StartGame(false));
             Assert.Equal(12, Devoured(gc).NumberOfCards);
         }
 

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Handelabra.AeonsEnd.Engine;
+using Handelabra.AeonsEnd.Engine.Controller;
 using Handelabra.AeonsEnd.Engine.Model;
 using Handelabra.AeonsEnd.Host;
 using Xunit;
@@ -18,8 +20,13 @@ namespace Engine.Tests
 
         private readonly string folder = Directory.CreateTempSubdirectory("saves").FullName;
 
+        private readonly string directory = Environment.CurrentDirectory;
+
+        private byte[] kept;
+
         public void Dispose()
         {
+            Environment.CurrentDirectory = this.directory;
             Directory.Delete(folder, true);
         }
 
@@ -60,6 +67,96 @@ namespace Engine.Tests
             Assert.Equal(Fingerprint(SaveFile("a")), Fingerprint(SaveFile("b")));
         }
 
+        [Fact]
+        public void SaveWhileANemesisPowerResolvesGoesOnFromBeforeIt()
+        {
+            var gc = TestGame.Start("BlightLord", new[] { "Xae", "Jian", "Mist" }, new[] { "EyeOfNothing" }, seed: 99);
+            Keep(gc, g => g.NemesisController.PlayArea.CardControllers.Any());
+            TestGame.RunUntil(gc, g => g.NemesisController.Discard.CardControllers.Any());
+
+            AssertContinuedAlike(gc);
+        }
+
+        [Fact]
+        public void SaveBetweenTwoNemesisCardsDoesNotResolveTheFirstAgain()
+        {
+            var gc = TestGame.Start("BlightLord", new[] { "Xae", "Jian", "Mist" }, new[] { "ShardSpitter", "EyeOfNothing" }, seed: 99);
+            Keep(gc, g => g.IsCurrentState(StateType.Main) && g.MageController == null);
+            TestGame.RunUntil(gc, g => g.NemesisController.PlayArea.CardControllers.OfType<NemesisCardController>().Any(c => c.PowerCount == 1));
+
+            AssertContinuedAlike(gc);
+        }
+
+        [Fact]
+        public void ScryingBoltContinuedMidCastKeepsTheChoice()
+        {
+            var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, supply: TestGame.Supply.Skip(1).Append("ScryingBolt").ToArray());
+            var brama = TestGame.RunToMain(gc, "Brama");
+            var spell = TestGame.GiveCard(gc, brama, "ScryingBolt");
+            var prep = TestGame.Offers<PrepSpellActivation>(gc).Single(a => a.SpellToPrep == spell);
+            prep.GiveInfo(brama.BreachControllers.First());
+            TestGame.Use(prep);
+            TestGame.Do(gc, gc.AdjustCharges(brama, brama, 1));
+            TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Casting) && g.MageController == brama);
+            Keep(gc, g => g.RevealArea.CardControllers.Any());
+            var cast = TestGame.Offers<CastSpellActivation>(gc).Single(a => a.SpellToCast == spell);
+            cast.GiveInfo(cast.FindValidDamageTargets().First());
+            TestGame.Use(cast);
+
+            var continued = AssertContinuedAlike(gc);
+            Assert.True(continued.FindPlayerCardControllers(c => c.InstanceIdentifier == spell.InstanceIdentifier).Single().HasContinuableCoroutineFinished());
+        }
+
+        [Fact]
+        public void ReplayGainsACardAfterABreachWasDestroyed()
+        {
+            var gc = TestGame.Start("WaywardOne", new[] { "Brama", "Mist" }, new[] { "Netherspawn" });
+            TestGame.RunUntil(gc, g => g.Game.OutOfGame.SubLocations.Any());
+            var mist = TestGame.RunToMain(gc, "Mist");
+            TestGame.Offers<PlayCardActivation>(gc).ForEach(TestGame.Use);
+            TestGame.Use(TestGame.Offers<SupplyPileActivation>(gc).First(a => a.Cost <= mist.AetherTotal));
+            File.WriteAllBytes(SaveFile("a"), ConsoleHost.Serialize(gc.Game));
+            Run(new StringReader("q\n"), "--replay", SaveFile("a"), "--save", SaveFile("b"));
+
+            Assert.Equal(Fingerprint(SaveFile("a")), Fingerprint(SaveFile("b")));
+        }
+
+        [Fact]
+        public void ContinueAndReplayGoOnFromTheSaveAndWithTheNemesisCards()
+        {
+            // Brama plays two crystals, gains a charge and takes it back; the game is continued,
+            // the charge gained and taken back again; then it is replayed, saving to game.sav.
+            Environment.CurrentDirectory = this.folder;
+            Run(new StringReader("0\n0\n6\nundo\nq\n"), NewGame.Concat(new[] { "--nemesis-cards", "Needlemaw", "--save", SaveFile("a") }).ToArray());
+            var output = Run(new StringReader("6\nundo\nq\n"), "--continue", SaveFile("a"));
+            Run(new StringReader("q\n"), "--replay", SaveFile("a"));
+
+            var shown = Regex.Matches(output, @"\n  Brama: [^\n]*").Select(m => m.Value).ToList();
+            Assert.Contains("aether 2 charges 0/4", shown[0]);
+            Assert.Equal(shown[0], shown[2]);
+            Assert.Equal(Fingerprint(SaveFile("a")), Fingerprint("game.sav"));
+        }
+
+        /// <summary>
+        /// Keeps the last save the engine suggests while the condition holds.
+        /// </summary>
+        private void Keep(GameController gc, Func<GameController, bool> condition)
+        {
+            gc.OnSuggestSaveInvoker = () => this.kept = condition(gc) ? ConsoleHost.Serialize(gc.Game) : this.kept;
+        }
+
+        /// <summary>
+        /// Continues the kept save, plays it and the uninterrupted game on to the next mage's main phase, and compares them.
+        /// </summary>
+        private GameController AssertContinuedAlike(GameController gc)
+        {
+            var continued = TestGame.Start(ConsoleHost.Deserialize(this.kept), true);
+            TestGame.RunUntil(continued, g => g.IsCurrentState(StateType.Main) && g.MageController != null);
+            TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Main) && g.MageController != null);
+            Assert.Equal(Fingerprint(gc.Game), Fingerprint(continued.Game));
+            return continued;
+        }
+
         private string SaveFile(string name)
         {
             return Path.Combine(folder, name + ".sav");
@@ -88,7 +185,11 @@ namespace Engine.Tests
         /// </summary>
         private static string Fingerprint(string file)
         {
-            var game = ConsoleHost.Deserialize(System.IO.File.ReadAllBytes(file));
+            return Fingerprint(ConsoleHost.Deserialize(System.IO.File.ReadAllBytes(file)));
+        }
+
+        private static string Fingerprint(Game game)
+        {
             var locations = game.TurnTakers.SelectMany(t => new[] { t.Deck, t.Discard, t.PlayArea }.Concat((t as Mage)?.Breaches.Prepend(((Mage)t).Hand) ?? Enumerable.Empty<Location>()))
                 .Concat(game.SupplyArea.SubLocations).Append(game.TurnOrderDeck).Append(game.TurnOrderDiscard);
             return $"{game.RandomSeed} {game.State.StateType} {game.TurnTaker?.Identifier} {game.TurnIndex} {game.Gravehold.Life} {game.RNG.Next()} "

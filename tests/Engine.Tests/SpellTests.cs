@@ -190,6 +190,22 @@ namespace Engine.Tests
         }
 
         [Fact]
+        public void BlazeSplitBetweenHusksCountsItsOwnCastOnce()
+        {
+            var gc = TestGame.Start("CarapaceQueen", new[] { "Brama", "Mist" }, Enumerable.Repeat("Devastate", 6));
+            var mage = TestGame.RunToMain(gc, "Brama");
+            var blaze = Prep(gc, mage, "Blaze");
+            TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Casting) && g.MageController == mage);
+            TestGame.Exhaust(((CarapaceQueenNemesisController)gc.NemesisController).AddHusks(2));
+            int husks = gc.NemesisController.NemesisSpecificTargets.Count();
+            Answer(gc, Pick<SelectEffectActivation>(s => s.GiveInfo(1)));
+            var cast = TestGame.Offers<CastSpellActivation>(gc).First(a => a.SpellToCast == blaze);
+            cast.GiveInfo(cast.FindValidDamageTargets().First(t => t.IsNemesisSpecificTarget));
+            TestGame.Use(cast);
+            Assert.Equal(husks - 2, gc.NemesisController.NemesisSpecificTargets.Count());
+        }
+
+        [Fact]
         public void BuriedLightGivesTheCasterAether()
         {
             var gc = Start(out var mage, "Brama", "BuriedLight");
@@ -283,6 +299,16 @@ namespace Engine.Tests
             cast.GiveInfo(cast.FindValidDamageTargets().First(t => t.IsNemesis));
             TestGame.Use(cast);
             Assert.Equal(life - (nemesisOnTop ? 2 : 4), Life(gc));
+            Assert.True(spell.OwnerLocationController.IsDiscard);
+        }
+
+        [Fact]
+        public void JiansAbilityCastsAPreppedFlareTwice()
+        {
+            var gc = Start(out var mage, "Jian", "Flare");
+            var spell = Prep(gc, mage, "Flare");
+            TestGame.Do(gc, gc.AdjustCharges(mage, mage, mage.AbilityRequiredCharges));
+            TestGame.Use(TestGame.Offers<AbilityActivation>(gc).Single());
             Assert.True(spell.OwnerLocationController.IsDiscard);
         }
 
@@ -404,6 +430,19 @@ namespace Engine.Tests
             Assert.Equal(deck, gc.NemesisController.Deck.NumberOfCards);
             Assert.Equal(top < 0 ? 1 : 0, mage.Charges);
             Assert.Same(cards[Math.Max(top, 0)], gc.NemesisController.Deck.TopCard);
+        }
+
+        [Fact]
+        public void ScryingBoltDoesNotRefillTheNemesisDeckFromItsDiscard()
+        {
+            var gc = Start(out var mage, "Brama", "ScryingBolt");
+            var spell = Prep(gc, mage, "ScryingBolt");
+            TestGame.Do(gc, gc.AdjustCharges(mage, mage, 1));
+            TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Casting) && g.MageController == mage);
+            var deck = gc.NemesisController.Deck;
+            foreach (var card in deck.CardControllers.Skip(1).ToList()) { TestGame.Do(gc, gc.MoveCard(mage, card, gc.NemesisController.Discard, MoveCardReason.Debug)); }
+            Cast(gc, mage, spell, a => a is SpendChargesActivation);
+            Assert.Equal(1, deck.NumberOfCards);
         }
 
         [Fact]

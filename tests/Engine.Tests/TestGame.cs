@@ -25,11 +25,23 @@ namespace Engine.Tests
 
         public static GameController Start(string nemesis, string[] mages, IEnumerable<string> nemesisCards = null, Difficulty? difficulty = null, int seed = 1, string[] supply = null)
         {
-            var gc = new GameController(new Game(nemesis, mages, supply ?? Supply, seed, nemesisCards, difficulty));
+            return Start(new Game(nemesis, mages, supply ?? Supply, seed, nemesisCards, difficulty), false);
+        }
+
+        /// <summary>
+        /// Starts the game, or goes on with a loaded one where it was saved, as the console program does.
+        /// </summary>
+        public static GameController Start(Game game, bool continuing)
+        {
+            var gc = new GameController(game);
             gc.ExhaustCoroutine = Exhaust;
             gc.StartCoroutine = c => null;
             gc.OnExclusiveActivationInvoker = (activations, group) => ChooseFirst(gc, group);
-            Exhaust(gc.StartGame(false));
+            Exhaust(gc.StartGame(continuing));
+            if (continuing && !gc.HasRunCurrentState)
+            {
+                Exhaust(gc.RunCurrentState(true));
+            }
             return gc;
         }
 
