@@ -443,13 +443,14 @@ namespace Handelabra.AeonsEnd.Host
         }
 
         /// <summary>
-        /// Tells apart choices that read alike: the breach of a spell to cast, or whose cards an effect is about.
+        /// Tells apart choices that read alike: the breach of a spell to cast, or the cards an effect is about and the mage it is about, if not all.
         /// </summary>
         private static string About(Activation activation)
         {
             var breach = (activation as CastSpellActivation)?.SpellToCast.OwnerBreachController;
             var cards = (activation as SelectEffectActivation)?.AssociatedCards;
-            return breach != null ? $" ({Label(breach)})" : cards != null ? $" ({string.Join(", ", cards.Select(c => c.OwnerTurnTakerController.Title + "'s " + c.Title))})" : "";
+            var mages = activation.DecisionMakers.Count() < gc.MageControllers.Count() ? string.Concat(activation.DecisionMakers.Select(m => m.Title + "'s ")) : "";
+            return breach != null ? $" ({Label(breach)})" : cards != null ? $" ({string.Join(", ", cards.Select(c => mages + c.Title))})" : "";
         }
 
         private static void Status()

@@ -1694,13 +1694,6 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                                 }
                             }
 
-                            // The save suggestion comes after the view has seen the result and
-                            // before After triggers change more state.
-                            if (action.ShouldSaveAfterAction())
-                            {
-                                SuggestSaveNow();
-                            }
-
                             if (notifyTriggers)
                             {
                                 List<ITrigger> releventTriggers = _triggers.Where(t => t.TriggerTiming == TriggerTiming.After && t.DoesMatchTypeAndCriteria(action)).ToList();
@@ -1728,6 +1721,13 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                                     ExhaustCoroutine(triggerInstance);
                                     yield return StartCoroutine(triggerInstance);
                                 }
+                            }
+
+                            // The save suggestion comes after the view has seen the result and
+                            // after the After triggers, which a continued game does not run again.
+                            if (action.ShouldSaveAfterAction())
+                            {
+                                SuggestSaveNow();
                             }
                             // The action is marked resolved before AfterAction and the game-over
                             // check. Work they start is therefore not blocked by this entry.

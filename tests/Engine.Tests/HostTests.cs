@@ -47,6 +47,20 @@ namespace Engine.Tests
             Assert.Contains("Mist begins their turn", output);
         }
 
+        [Fact]
+        public void QuartzShardShowsItsChoiceAndTheGameGoesOn()
+        {
+            var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, supply: TestGame.Supply.Skip(1).Append("QuartzShard").ToArray());
+            TestGame.GiveCard(gc, TestGame.RunToMain(gc, "Brama"), "QuartzShard");
+            var file = Path.GetTempFileName();
+            File.WriteAllBytes(file, ConsoleHost.Serialize(gc.Game));
+            var (code, output) = Run("4\n0\n0\nq\n", "--continue", file);
+
+            Assert.Equal(0, code);
+            Assert.Contains("Select between \"Place on top\" and \"Place on bottom\" (Nemesis)", output);
+            Assert.Contains("Brama: life 10 aether 2", output.Split("1) Place on bottom").Last());
+        }
+
         [Theory]
         [InlineData("Nobody", "Brama", "Basic")]
         [InlineData("Rageborne", "Brama,Nobody", "Basic")]

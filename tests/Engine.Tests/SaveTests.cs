@@ -88,6 +88,20 @@ namespace Engine.Tests
         }
 
         [Fact]
+        public void SaveAtAStartOfTurnKeepsWhatItsTriggersDid()
+        {
+            // With no jade left, the track advances twice at the start of a turn and Gravehold suffers 7.
+            var gc = TestGame.Start("BlightLord", new[] { "Xae", "Jian", "Mist" }, seed: 99);
+            var bl = (BlightLordNemesisController)gc.NemesisController;
+            TestGame.Exhaust(bl.GainTaintedJades(bl.TaintedJadePile.NumberOfCards, gc.MageControllers.First()));
+            Keep(gc, g => g.IsCurrentState(StateType.StartOfTurn));
+            TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Main));
+
+            Assert.Equal(2, bl.Tokens);
+            AssertContinuedAlike(gc);
+        }
+
+        [Fact]
         public void ScryingBoltContinuedMidCastKeepsTheChoice()
         {
             var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, supply: TestGame.Supply.Skip(1).Append("ScryingBolt").ToArray());
