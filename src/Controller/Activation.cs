@@ -308,9 +308,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		#endregion
 
 		/// <summary>
-		/// Disabling by the activation itself is ignored, so a self-disable only re-evaluates the
-		/// state. A silent enable leaves the source in the list, so the activation stays disabled
-		/// by that source.
+		/// Any source, the activation itself included, disables it until that source enables it
+		/// again, silently or not.
 		/// </summary>
 		public void SetEnabled(object source, bool enabled, bool silent)
 		{
@@ -318,12 +317,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			{
 				if (!enabled)
 				{
-					if (source != this)
-					{
-						_disabled.Add(source);
-					}
+					_disabled.Add(source);
 				}
-				else if (!silent && _disabled.Contains(source))
+				else if (_disabled.Contains(source))
 				{
 					_disabled.Remove(source);
 				}

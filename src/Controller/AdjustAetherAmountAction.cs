@@ -45,7 +45,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             {
                 if (IsResetting)
                 {
+                    int oldVal = mageModel.Aether.Count();
                     mageModel.ResetAether();
+                    GameController.Journal.RecordAdjustAetherJournalEntry(Game, MageToAdjust.Mage, 0, oldVal, IsResetting);
                 }
                 else
                 {
@@ -86,7 +88,6 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                         }
                     }
                    
-                    // A reset takes the branch above, so it never writes this journal entry.
                     GameController.Journal.RecordAdjustAetherJournalEntry(Game, MageToAdjust.Mage, newVal, oldVal, IsResetting);
                 }
             }

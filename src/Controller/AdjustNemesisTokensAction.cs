@@ -50,10 +50,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             string verb = "";
             if (past)
             {
-                verb = this.AdjustmentActual > 0 ? "gains" : "removes";
+                verb = this.AdjustmentActual > 0 ? "gained" : "removed";
             }else
             {
-                verb = this.AdjustmentActual > 0 ? "gained" : "removed";
+                verb = this.AdjustmentActual > 0 ? "gains" : "removes";
             }
             string val = Math.Abs(this.AdjustmentActual).ToString();
             // A nemesis with no token title gets the generic word only.

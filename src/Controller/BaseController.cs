@@ -138,15 +138,13 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         /// <summary>
         /// Returns mySource followed by the sources it reports recursively. The result is cached
-        /// per controller, so callers must not rely on a second call with a different mySource to
-        /// produce a fresh list unless they pass stopWhenTypeFound.
+        /// per controller and rebuilt for a different mySource or when stopWhenTypeFound is passed.
         /// </summary>
         protected IEnumerable<BaseController> FindSourcesRecursive(BaseController mySource, Type stopWhenTypeFound = null)
         {
-            // The cache is filled on the first call and then returned for every later call, even
-            // when mySource differs; a call with stopWhenTypeFound always rebuilds the list and
-            // overwrites the cache.
-            if (_sourcesRecursive == null || stopWhenTypeFound != null)
+            // The cached list starts with the source it was built for (it is empty for a null
+            // source); a call with stopWhenTypeFound always rebuilds the list and overwrites the cache.
+            if (_sourcesRecursive == null || stopWhenTypeFound != null || _sourcesRecursive.FirstOrDefault() != mySource)
             {
                 var sources = new List<BaseController>();
                 if (mySource != null)

@@ -57,9 +57,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         }
         public override int? AskForDamageAdjustmentAmount(int? damageAmount = default, SpellPlayerCardController spellToCast = null, DamageTargetController target = null, CastSpellActivation activation = null, bool duringCast = false, bool assumeMaximumPossible = true)
         {
-            // Checks the flag before touching spellToCast, but if the flag is set and spellToCast
-            // is null this dereference throws.
-            if ((CastingSpellFlag != null && CastingSpellFlag == spellToCast.Identifier)
+            // An ask without a spell never matches the flag.
+            if ((CastingSpellFlag != null && CastingSpellFlag == spellToCast?.Identifier)
                 || (activation != null && activation.SourceCardController == this))
             {
                 return 2;
@@ -100,9 +99,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 if (subControllerToContinue != null && subControllerToContinue is SpellPlayerCardController)
                 {
                     // Remember which spell is resuming so its damage still matches the trigger and
-                    // the ask.
+                    // the ask, until it has finished.
                     CastingSpellFlag = subControllerToContinue.Identifier;
-                    return subControllerToContinue.ContinueMidCoroutine();
+                    return FinishSpell(subControllerToContinue.ContinueMidCoroutine());
                 }
                 else
                 {
@@ -120,6 +119,16 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             }
 
 
+        }
+
+        /// <summary>
+        /// Runs the resumed spell's coroutine, then marks the sequence finished as Play does.
+        /// </summary>
+        private IEnumerator FinishSpell(IEnumerator coroutine)
+        {
+            GameController.ExhaustCoroutine(coroutine);
+            yield return GameController.StartCoroutine(coroutine);
+            ClearProperty("CastingSpellFlag");
         }
 
     }

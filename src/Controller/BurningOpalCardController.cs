@@ -26,8 +26,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             {
                 // "Select a player to draw a card."
                 var selected = new List<SelectTurnTakerActivation>();
-                // Only the owner's allies are offered, even though the card text says "a player".
-                coroutine = GameController.ActivateSelectTurnTaker(this, selected, OwnerMageController.AllyMageControllers, SelectTurnTakerReason.DrawCards);
+                // Every mage is offered, the owner included.
+                coroutine = GameController.ActivateSelectTurnTaker(this, selected, GameController.MageControllers, SelectTurnTakerReason.DrawCards);
                 GameController.ExhaustCoroutine(coroutine);
                 yield return GameController.StartCoroutine(coroutine);
 

@@ -186,9 +186,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             get
             {
-                // Unlike OwnerDeck there is no null check, so this throws for a card without an
-                // owning turn taker.
-                return OwnerTurnTakerController.Discard;
+                // Null for a card without an owning turn taker, as OwnerDeck is.
+                return OwnerTurnTakerController?.Discard;
             }
         }
         public virtual LocationController OwnerDeck

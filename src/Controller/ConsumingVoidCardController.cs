@@ -70,15 +70,16 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
 
         /// <summary>
-        /// Preview caps at 2 cards: a hand of 1 gives 3, a hand of 2 or more gives 6.
+        /// Preview caps at 2 cards: a hand of 1 gives 3, a hand of 2 or more gives 6. Once cast, the
+        /// cards destroyed count instead.
         /// </summary>
         public override int? AskForDamageAdjustmentAmount(int? damageAmount = default, SpellPlayerCardController spellToCast = null, DamageTargetController target = null, CastSpellActivation activation = null, bool duringCast = false, bool assumeMaximumPossible = true)
         {
             // When the player is casting this spell, tell them the maximum possible damage based on how many cards they have in their hand.
-            if ((assumeMaximumPossible && spellToCast == this && MageController.Hand.NumberOfCards > 0)
-                || (NumberOfCardsDestroyed > 0))
+            if ((NumberOfCardsDestroyed == null && assumeMaximumPossible && spellToCast == this && MageController.Hand.NumberOfCards > 0)
+                || (spellToCast == this && NumberOfCardsDestroyed > 0))
             {
-                if ((assumeMaximumPossible && MageController.Hand.NumberOfCards > 1) || (NumberOfCardsDestroyed > 1))
+                if ((NumberOfCardsDestroyed == null && assumeMaximumPossible && MageController.Hand.NumberOfCards > 1) || (NumberOfCardsDestroyed > 1))
                 {
                     return 6;
                 }

@@ -34,7 +34,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             bool flag = GameController.Activations.Any(a => !a.IsPersistent && (a.IsEnabled || a.IsDisabledBySomeSource()) && a != this);
             // When nothing else remains, it deactivates itself without a player choice, except for
             // the night phase continue.
-            bool flag2 = activation != this && ContinueReason != ContinueReason.NightPhase && !flag;
+            bool flag2 = !activation.Contains(this) && ContinueReason != ContinueReason.NightPhase && !flag;
             if (flag2)
             {
                 // The flag keeps a self-triggered deactivation from being journaled as if a player

@@ -85,7 +85,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         public override string ToString()
         {
-            return $"[{this.GetType().Name}: Card={this.CardToGain.Identifier}, Mage={this.MageGainingCard.Identifier}, Destination={this.Destination}]";
+            return $"[{this.GetType().Name}: Card={this.CardToGain?.Identifier}, Mage={this.MageGainingCard.Identifier}, Destination={this.Destination}]";
         }
         public override string ToFriendlyString(bool past)
         {

@@ -1409,7 +1409,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 }
             }
             IDamageSource damageSource = dealDamageAction.DamageSource;
-            IEnumerator coroutine = DoAction(CancelAction(source, dealDamageAction), true, true);
+            IEnumerator coroutine = DoAction(CancelAction(source, dealDamageAction), false, true);
             ExhaustCoroutine(coroutine);
             yield return StartCoroutine(coroutine);
             List<DamageTargetController> targets = DamageTargetControllers.Where(targetCriteria).ToList();
@@ -1526,7 +1526,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 fromLocations.Add(bulkMove.FromLocationController);
                 if (!bulkMove.ToLocationController.IsDeck)
                 {
-                    IEnumerable<CardController> newlyKnown = bulkMove.CardsBeingMoved.Where(cc => !cc.KnownOrdering);
+                    IEnumerable<CardController> newlyKnown = bulkMove.CardsBeingMoved.Where(cc => !cc.KnownOrdering).ToList();
                     bool knowledgeHasChanged = newlyKnown.Any();
                     foreach (CardController cc in bulkMove.CardsBeingMoved)
                     {
@@ -1844,6 +1844,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             if (cards != null)
             {
                 var groups = cards.Where(c => c.DiscardDestination != null).GroupBy(c => c.DiscardDestination);
+                // The locations the cards leave, for the auto-discard check after the moves.
+                var fromLocations = cards.Where(c => c.OwnerLocationController != null).Select(c => c.OwnerLocationController).Distinct().ToList();
                 foreach (var group in groups)
                 {
                     LocationController discardDestination = group.First().DiscardDestination;
@@ -1856,13 +1858,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                         yield return StartCoroutine(moveCoroutine);
                     }
                 }
-                // Evaluated after the moves, so cards are grouped by the location they are in at
-                // that point.
-                groups = cards.Where(c => c.OwnerLocationController != null).GroupBy(c => c.OwnerLocationController);
-                foreach (var group in groups)
+                foreach (LocationController owner in fromLocations)
                 {
                     IEnumerator coroutine;
-                    LocationController owner = group.First().OwnerLocationController;
                     coroutine = CheckForAutoDiscardPlayerCards(owner, isOptional);
                     ExhaustCoroutine(coroutine);
                     yield return StartCoroutine(coroutine);

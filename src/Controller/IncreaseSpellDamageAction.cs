@@ -26,7 +26,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             SpellToIncrease.Card
                 .SetPropertyInt(
                     "VortexDamageIncreaseKey"
-                    ,SpellToIncrease.Card.GetPropertyInt("VortexDamageIncreaseKey", 0) + 1);
+                    ,SpellToIncrease.Card.GetPropertyInt("VortexDamageIncreaseKey", 0) + IncreaseValue);
         }
 
         public override string ToString()

@@ -58,7 +58,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         public override string ToFriendlyString(bool past)
         {
-            string verb = past ? "loses" : "lost";
+            string verb = past ? "lost" : "loses";
             // The remaining-durability sentence is left out once the card has none left.
             string turns = CardToReduce.Durability > 0 ? string.Format(" It has {0} durability remaining.", CardToReduce.Durability) : "";
             return String.Format("{0} {1} {2} durability.{3}", CardToReduce.Title, verb, ReductionAmount, turns);

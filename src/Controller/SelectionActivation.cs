@@ -92,9 +92,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             }
             else
             {
-                // Unlike the item overload, this path does not clear an earlier Selected or
-                // HasSelectionBeenMade.
-                HasViewGivenInfo = false;
+                // An invalid index cancels any earlier valid selection, as in the item overload.
+                HasSelectionBeenMade = false;
+                Selected = null;
                 Log.Warning($"View called GiveInfo(int index) with index {selectByIndex} but the index was out of range of choices ({choices.Count() - 1}).");
             }
         }

@@ -183,9 +183,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                     else
                     {
                         int numberOfCastsLeft = 3 - NumberOfCasts.Value;
-                        // The final flip plays only on the last cast; for example, with two done,
-                        // 3 - 2 = 1.
-                        bool shouldPlayFinalFlipSpell = numberOfCastsLeft == 1;
+                        // These are the last casts, so the spell is discarded on the final one, as in
+                        // the uninterrupted ability.
+                        bool shouldPlayFinalFlipSpell = true;
                         IEnumerator activateCastSpellEnumerator = GameController.ActivateCastSpell(this, this, spell, true, null, numberOfCastsLeft, false, null, shouldPlayFinalFlipSpell, CastSpellResponse);
                         GameController.ExhaustCoroutine(activateCastSpellEnumerator);
                         yield return GameController.StartCoroutine(activateCastSpellEnumerator);

@@ -556,11 +556,10 @@ namespace Handelabra.AeonsEnd.Engine.Model
             /// </summary>
             protected IEnumerable<T> GetArrayDefinitionByIdentifier<T>(JSONObject jsonObject, string key) where T : BaseDefinition, new()
             {
-                // The key is optional, but a missing key gives null here and the loop below
-                // throws.
+                // The key is optional; a missing key gives an empty list.
                 IEnumerable<string> list = this.GetArrayStr(jsonObject, key, true);
                 List<T> retList = new List<T>();
-                foreach (var fullString in list)
+                foreach (var fullString in list ?? Enumerable.Empty<string>())
                 {
                     // Unresolved identifiers are logged and skipped, so the result can be shorter
                     // than the JSON array.
@@ -584,10 +583,10 @@ namespace Handelabra.AeonsEnd.Engine.Model
             /// </summary>
             protected IEnumerable<T> CreateArrayDefinition<T>(JSONObject jsonObject, string baseObjectName) where T : BaseDefinition, new()
             {
-                // As above, a missing key gives a null list and the loop throws.
+                // As above, a missing key gives an empty list.
                 IEnumerable<JSONObject> list = this.GetArrayObj(jsonObject, baseObjectName);
                 List<T> retList = new List<T>();
-                foreach (var jsonDef in list)
+                foreach (var jsonDef in list ?? Enumerable.Empty<JSONObject>())
                 {
                     T def = this.CreateDefinition<T>(jsonDef);
                     retList.Add(def);

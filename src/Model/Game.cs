@@ -182,10 +182,9 @@ namespace Handelabra.AeonsEnd.Engine.Model
         public Game(Game game, bool useSameRandomizer, IEnumerable<string> allowedBasicCardIdentifiers = null,
             IEnumerable<string> allowedSupplyIdentifiers = null)
         {
-            // Only the initial generator is reused; the new game starts from a fresh seeded copy
-            // in CreateGame, so a replay repeats the first match rather than continuing from the
-            // current random state.
-            var randomizer = useSameRandomizer ? game.InitialRNG : null;
+            // The new game gets a fresh copy of the initial generator, seeded alike, so each replay
+            // repeats the first match rather than continuing from the current random state.
+            var randomizer = useSameRandomizer ? new Random(game.RandomSeed.Value) : null;
 
             // Distinct stops duplicate piles from being copied.
             CreateGame(game.Nemesis.Identifier, game.Mages.Select(m => m.Identifier), game.GetSupplyPileLocations().Select(l=>l.Identifier).Distinct(),

@@ -415,7 +415,7 @@ namespace Handelabra.AeonsEnd.Engine.Model
 		{
 			// If identifiers repeat, this returns the first match. It returns null when nothing
 			// matches.
-			return _subLocations.Where((Location l) => l.Identifier == subLocationIdentifier).FirstOrDefault();
+			return _subLocations.Where((Location l) => l != null && l.Identifier == subLocationIdentifier).FirstOrDefault();
 		}
 
         /// <summary>

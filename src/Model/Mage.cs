@@ -251,10 +251,8 @@ namespace Handelabra.AeonsEnd.Engine.Model
 
 			foreach (AetherType purpose in purposes)
 			{
-				// A unit can be added once for each purpose it must be spent on, so the pool may
-				// list it more than once. Removing it a second time does nothing, which can leave
-				// fewer units spent than counted.
-				result.AddRange(Aether.Where(a => a.MustBeSpentOnAetherType(purpose)));
+				// A unit that must be spent on several of the purposes is listed once.
+				result.AddRange(Aether.Where(a => !result.Contains(a) && a.MustBeSpentOnAetherType(purpose)));
 			}
 
 			foreach (AetherType purpose in purposes)

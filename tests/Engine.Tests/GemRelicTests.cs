@@ -148,18 +148,19 @@ namespace Engine.Tests
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void BurningOpalDiscardLetsAllyDraw(bool discard)
+        [InlineData(true, 0)]
+        [InlineData(true, 1)]
+        [InlineData(false, 1)]
+        public void BurningOpalDiscardLetsAPlayerDraw(bool discard, int drawer)
         {
             var gc = Start(out var brama, out var mist, "BurningOpal");
             int hand = brama.Hand.NumberOfCards, mistHand = mist.Hand.NumberOfCards;
-            // a discard group: the hand cards then Continue
-            Answer(gc, discard ? 1 : 0, 0);
+            // a discard group: the hand cards then Continue; then the player to draw, Brama or Mist
+            Answer(gc, discard ? 1 : 0, drawer);
             Play(gc, brama, "BurningOpal");
             Assert.Equal(2, Aether(brama));
-            Assert.Equal(discard ? hand - 1 : hand, brama.Hand.NumberOfCards);
-            Assert.Equal(discard ? mistHand + 1 : mistHand, mist.Hand.NumberOfCards);
+            Assert.Equal(discard && drawer == 1 ? hand - 1 : hand, brama.Hand.NumberOfCards);
+            Assert.Equal(discard && drawer == 1 ? mistHand + 1 : mistHand, mist.Hand.NumberOfCards);
         }
 
         [Fact]

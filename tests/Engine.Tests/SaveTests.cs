@@ -122,6 +122,24 @@ namespace Engine.Tests
         }
 
         [Fact]
+        public void BlastingStaffContinuedMidCastFinishesItsSequence()
+        {
+            var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, supply: TestGame.Supply.Skip(1).Append("ScryingBolt").ToArray());
+            var brama = TestGame.RunToMain(gc, "Brama");
+            var spell = TestGame.GiveCard(gc, brama, "ScryingBolt");
+            var prep = TestGame.Offers<PrepSpellActivation>(gc).Single(a => a.SpellToPrep == spell);
+            prep.GiveInfo(brama.BreachControllers.First());
+            TestGame.Use(prep);
+            TestGame.Do(gc, gc.AdjustCharges(brama, brama, 1));
+            var staff = TestGame.GiveCard(gc, brama, "BlastingStaff");
+            Keep(gc, g => g.RevealArea.CardControllers.Any());
+            TestGame.Use(TestGame.Offers<PlayCardActivation>(gc).Single(a => a.PlayerCardToPlay == staff));
+
+            var continued = AssertContinuedAlike(gc);
+            Assert.True(continued.FindPlayerCardControllers(c => c.InstanceIdentifier == staff.InstanceIdentifier).Single().HasContinuableCoroutineFinished());
+        }
+
+        [Fact]
         public void ReplayGainsACardAfterABreachWasDestroyed()
         {
             var gc = TestGame.Start("WaywardOne", new[] { "Brama", "Mist" }, new[] { "Netherspawn" });
