@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
+using Boomlagoon.JSON;
 using Xunit;
 using Handelabra.AeonsEnd.Engine;
 using Handelabra.AeonsEnd.Engine.Controller;
@@ -61,6 +63,32 @@ namespace Engine.Tests
             var piles = gc.GetSupplyPiles().ToList();
             Assert.Equal(9, piles.Count);
             Assert.All(piles, p => Assert.Equal(p.CardControllers.Cast<PlayerCardController>().First().IsGem ? 7 : 5, p.NumberOfCards));
+        }
+
+        [Fact]
+        public void DefinitionsWithoutTheirOptionalCardListsHaveNone()
+        {
+            var mage = Load<MageDefinition>("MageList", "mages", "Brama", "startingHandIdentifiers", "startingDeckIdentifiers");
+            var nemesis = Load<NemesisDefinition>("NemesisRageborne", "nemeses", "Rageborne", "nemesisDeck");
+
+            Assert.Empty(mage.StartingHandDefinitions);
+            Assert.Empty(mage.StartingDeckDefinitions);
+            Assert.NotEmpty(nemesis.NemesisDeckDefinitions);
+            Assert.All(nemesis.NemesisDeckDefinitions, d => Assert.Null(d.NemesisIdentifier));
+        }
+
+        /// <summary>
+        /// Loads one entry of a definition file with the given keys left out.
+        /// </summary>
+        private static T Load<T>(string file, string key, string identifier, params string[] without) where T : BaseDefinition, new()
+        {
+            using var stream = typeof(BaseDefinition).Assembly.GetManifestResourceStream("Handelabra.AeonsEnd.Engine.Definitions." + file + ".txt");
+            var entry = JsonNode.Parse(stream)[key].AsArray().Single(e => (string)e["identifier"] == identifier).AsObject();
+            foreach (var k in without)
+            {
+                entry.Remove(k);
+            }
+            return new T().CreateDefinition<T>(JSONObject.Parse(entry.ToJsonString()));
         }
 
         [Fact]

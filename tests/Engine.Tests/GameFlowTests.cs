@@ -177,6 +177,7 @@ namespace Engine.Tests
             Assert.Equal(5, brama.Hand.NumberOfCards);
             Assert.All(top, c => Assert.Equal(brama.Hand, c.OwnerLocationController));
             Assert.Equal(1, brama.Deck.NumberOfCards);
+            Assert.Contains(gc.Game.Journal.JournalEntries.OfType<NewCardKnowledgeJournalEntry>(), e => top.All(c => e.CardsWithNewKnowledge.Contains(c.Card)));
 
             TestGame.RunToMain(gc, "Brama");
             foreach (var play in TestGame.Offers<PlayCardActivation>(gc))

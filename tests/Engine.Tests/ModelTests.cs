@@ -27,6 +27,26 @@ namespace Engine.Tests
         }
 
         [Fact]
+        public void EveryRestartRepeatsTheFirstMatch()
+        {
+            var first = new Game("Rageborne", new[] { "Brama", "Mist" }, TestGame.Supply, 5);
+            string match = Shuffled(new Game(first, true));
+            var restart = new Game(first, true);
+
+            Assert.Equal(match, Shuffled(restart));
+            Assert.Equal(match, Shuffled(new Game(restart, true)));
+        }
+
+        /// <summary>
+        /// The shuffled decks of a game once started, and its next random number.
+        /// </summary>
+        private static string Shuffled(Game game)
+        {
+            var gc = TestGame.Start(game, false);
+            return string.Join(",", gc.Game.Nemesis.Deck.Cards.Concat(gc.Game.TurnOrderDeck.Cards).Concat(gc.Game.Mages.SelectMany(m => m.Deck.Cards)).Select(c => c.Identifier)) + " " + gc.Game.RNG.Next();
+        }
+
+        [Fact]
         public void GivenNemesisCardsMakeTheDeckInTheirOrder()
         {
             var gc = TestGame.Start("Rageborne", new[] { "Brama" }, new[] { "Vex", "Devastate", "Needlemaw" });
