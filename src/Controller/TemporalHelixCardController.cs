@@ -55,7 +55,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 if(subControllerToContinue is SpellPlayerCardController)
                 {
                     // whatever the select spell card controller was doing, finish doing it
-                    return subControllerToContinue.ContinueMidCoroutine();
+                    return FinishSpell(subControllerToContinue.ContinueMidCoroutine());
                 }
                 else
                 {
@@ -65,6 +65,16 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             }
 
             return base.ContinueMidCoroutine(null);
+        }
+
+        /// <summary>
+        /// Runs the resumed spell's coroutine, then clears the flag as Play does.
+        /// </summary>
+        private IEnumerator FinishSpell(IEnumerator coroutine)
+        {
+            GameController.ExhaustCoroutine(coroutine);
+            yield return GameController.StartCoroutine(coroutine);
+            ClearProperty("CastingSpellFlag");
         }
     }
 }

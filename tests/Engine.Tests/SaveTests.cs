@@ -121,17 +121,19 @@ namespace Engine.Tests
             Assert.True(continued.FindPlayerCardControllers(c => c.InstanceIdentifier == spell.InstanceIdentifier).Single().HasContinuableCoroutineFinished());
         }
 
-        [Fact]
-        public void BlastingStaffContinuedMidCastFinishesItsSequence()
+        [Theory]
+        [InlineData("BlastingStaff")]
+        [InlineData("TemporalHelix")]
+        public void CardCastingASpellContinuedMidCastFinishes(string card)
         {
-            var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, supply: TestGame.Supply.Skip(1).Append("ScryingBolt").ToArray());
+            var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, supply: TestGame.Supply.Take(7).Append("ScryingBolt").Append(card).ToArray());
             var brama = TestGame.RunToMain(gc, "Brama");
             var spell = TestGame.GiveCard(gc, brama, "ScryingBolt");
             var prep = TestGame.Offers<PrepSpellActivation>(gc).Single(a => a.SpellToPrep == spell);
             prep.GiveInfo(brama.BreachControllers.First());
             TestGame.Use(prep);
             TestGame.Do(gc, gc.AdjustCharges(brama, brama, 1));
-            var staff = TestGame.GiveCard(gc, brama, "BlastingStaff");
+            var staff = TestGame.GiveCard(gc, brama, card);
             Keep(gc, g => g.RevealArea.CardControllers.Any());
             TestGame.Use(TestGame.Offers<PlayCardActivation>(gc).Single(a => a.PlayerCardToPlay == staff));
 
