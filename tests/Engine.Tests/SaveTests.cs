@@ -101,44 +101,32 @@ namespace Engine.Tests
             AssertContinuedAlike(gc);
         }
 
-        [Fact]
-        public void ScryingBoltContinuedMidCastKeepsTheChoice()
-        {
-            var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, supply: TestGame.Supply.Skip(1).Append("ScryingBolt").ToArray());
-            var brama = TestGame.RunToMain(gc, "Brama");
-            var spell = TestGame.GiveCard(gc, brama, "ScryingBolt");
-            var prep = TestGame.Offers<PrepSpellActivation>(gc).Single(a => a.SpellToPrep == spell);
-            prep.GiveInfo(brama.BreachControllers.First());
-            TestGame.Use(prep);
-            TestGame.Do(gc, gc.AdjustCharges(brama, brama, 1));
-            TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Casting) && g.MageController == brama);
-            Keep(gc, g => g.RevealArea.CardControllers.Any());
-            var cast = TestGame.Offers<CastSpellActivation>(gc).Single(a => a.SpellToCast == spell);
-            cast.GiveInfo(cast.FindValidDamageTargets().First());
-            TestGame.Use(cast);
-
-            var continued = AssertContinuedAlike(gc);
-            Assert.True(continued.FindPlayerCardControllers(c => c.InstanceIdentifier == spell.InstanceIdentifier).Single().HasContinuableCoroutineFinished());
-        }
-
         [Theory]
+        [InlineData(null)]
         [InlineData("BlastingStaff")]
         [InlineData("TemporalHelix")]
-        public void CardCastingASpellContinuedMidCastFinishes(string card)
+        public void ScryingBoltContinuedMidCastKeepsTheChoice(string castBy)
         {
-            var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, supply: TestGame.Supply.Take(7).Append("ScryingBolt").Append(card).ToArray());
+            var gc = TestGame.Start("Rageborne", new[] { "Brama", "Mist" }, supply: TestGame.Supply.Take(7).Append("ScryingBolt").Append(castBy ?? "BlastingStaff").ToArray());
             var brama = TestGame.RunToMain(gc, "Brama");
             var spell = TestGame.GiveCard(gc, brama, "ScryingBolt");
             var prep = TestGame.Offers<PrepSpellActivation>(gc).Single(a => a.SpellToPrep == spell);
             prep.GiveInfo(brama.BreachControllers.First());
             TestGame.Use(prep);
             TestGame.Do(gc, gc.AdjustCharges(brama, brama, 1));
-            var staff = TestGame.GiveCard(gc, brama, card);
+            // Cast in the casting phase, or by a card played in the main phase.
+            var card = castBy == null ? spell : TestGame.GiveCard(gc, brama, castBy);
+            if (castBy == null)
+            {
+                TestGame.RunUntil(gc, g => g.IsCurrentState(StateType.Casting) && g.MageController == brama);
+            }
             Keep(gc, g => g.RevealArea.CardControllers.Any());
-            TestGame.Use(TestGame.Offers<PlayCardActivation>(gc).Single(a => a.PlayerCardToPlay == staff));
+            var cast = TestGame.Offers<CastSpellActivation>(gc).SingleOrDefault(a => a.SpellToCast == spell);
+            cast?.GiveInfo(cast.FindValidDamageTargets().First());
+            TestGame.Use(cast ?? (Activation)TestGame.Offers<PlayCardActivation>(gc).Single(a => a.PlayerCardToPlay == card));
 
             var continued = AssertContinuedAlike(gc);
-            Assert.True(continued.FindPlayerCardControllers(c => c.InstanceIdentifier == staff.InstanceIdentifier).Single().HasContinuableCoroutineFinished());
+            Assert.All(new[] { spell, card }, c => Assert.True(continued.FindPlayerCardControllers(x => x.InstanceIdentifier == c.InstanceIdentifier).Single().HasContinuableCoroutineFinished()));
         }
 
         [Fact]
