@@ -143,7 +143,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         protected IEnumerable<BaseController> FindSourcesRecursive(BaseController mySource, Type stopWhenTypeFound = null)
         {
             // The cached list starts with the source it was built for (it is empty for a null
-            // source); a call with stopWhenTypeFound always rebuilds the list and overwrites the cache.
+            // source); a call with stopWhenTypeFound always rebuilds the list and overwrites the
+            // cache.
             if (_sourcesRecursive == null || stopWhenTypeFound != null || _sourcesRecursive.FirstOrDefault() != mySource)
             {
                 var sources = new List<BaseController>();
