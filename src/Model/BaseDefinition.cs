@@ -557,9 +557,9 @@ namespace Handelabra.AeonsEnd.Engine.Model
             protected IEnumerable<T> GetArrayDefinitionByIdentifier<T>(JSONObject jsonObject, string key) where T : BaseDefinition, new()
             {
                 // The key is optional; a missing key gives an empty list.
-                IEnumerable<string> list = this.GetArrayStr(jsonObject, key, true);
+                IEnumerable<string> identifiers = this.GetArrayStr(jsonObject, key, true);
                 List<T> retList = new List<T>();
-                foreach (var fullString in list ?? Enumerable.Empty<string>())
+                foreach (var fullString in identifiers ?? Enumerable.Empty<string>())
                 {
                     // Unresolved identifiers are logged and skipped, so the result can be shorter
                     // than the JSON array.
@@ -584,9 +584,9 @@ namespace Handelabra.AeonsEnd.Engine.Model
             protected IEnumerable<T> CreateArrayDefinition<T>(JSONObject jsonObject, string baseObjectName) where T : BaseDefinition, new()
             {
                 // As above, a missing key gives an empty list.
-                IEnumerable<JSONObject> list = this.GetArrayObj(jsonObject, baseObjectName);
+                IEnumerable<JSONObject> jsonDefs = this.GetArrayObj(jsonObject, baseObjectName);
                 List<T> retList = new List<T>();
-                foreach (var jsonDef in list ?? Enumerable.Empty<JSONObject>())
+                foreach (var jsonDef in jsonDefs ?? Enumerable.Empty<JSONObject>())
                 {
                     T def = this.CreateDefinition<T>(jsonDef);
                     retList.Add(def);
