@@ -147,7 +147,7 @@ namespace Handelabra.AeonsEnd.Engine.Model
         /// <summary>
         /// Nemesis cards, player cards and turn order cards.
         /// </summary>
-        public IEnumerable<Card> Cards { get { return NemesisCards.Cast<Card>().Union(PlayerCards.Cast<Card>()).Union(TurnOrderCards); } }
+        public IEnumerable<Card> Cards { get { return NemesisCards.Cast<Card>().Union(PlayerCards).Union(TurnOrderCards); } }
         public IEnumerable<NemesisCard> NemesisCards { get { return this.Nemesis.NemesisCards; } }
 
         /// <summary>
