@@ -89,7 +89,7 @@ namespace Handelabra.AeonsEnd.Engine.Model
             }
         }
 
-        public override string ToString() => $"[{GetType().Name}: {"PowerCount"}={PowerCount}]";
+        public override string ToString() => $"[{GetType().Name}: PowerCount={PowerCount}]";
 
         public void SetPowerCount(int newPowerCount)
         {
