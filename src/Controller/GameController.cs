@@ -1147,11 +1147,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             get
             {
-                // Holds true while the game is still running.
-                bool isGameOver = !IsGameOver;
+                bool isGameRunning = !IsGameOver;
                 bool noUnresolvedGameActions = !_unresolvedGameActions.Any();
                 IEnumerable<Activation> pendingResponses = Activations.Where(a => (a.IsEnabled || a.IsReadyToProceed()) && !a.IsPersistent);
-                return isGameOver && _didRunCurrentState && noUnresolvedGameActions && !pendingResponses.Any();
+                return isGameRunning && _didRunCurrentState && noUnresolvedGameActions && !pendingResponses.Any();
 
             }
         }
