@@ -589,14 +589,14 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// </summary>
         public int? GetBreachFocusCost(BreachController breach)
         {
-            int? val = breach.Breach.FocusCost;
-            if (val != null)
+            int? cost = breach.Breach.FocusCost;
+            if (cost != null)
             {
-                val += AskForSum(AskType.FocusBreachCostAdjustment, delegate (BaseController bc)
+                cost += AskForSum(AskType.FocusBreachCostAdjustment, delegate (BaseController bc)
                 {
                     return bc.AskForFocusBreachCostAdjustment(breach);
                 });
-                return Math.Max(0, val.Value);
+                return Math.Max(0, cost.Value);
             }
             return null;
         }
@@ -605,14 +605,14 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// </summary>
         public int? GetBreachOpenCost(BreachController breach)
         {
-            int? val = breach.Breach.OpenCost;
-            if (val != null)
+            int? cost = breach.Breach.OpenCost;
+            if (cost != null)
             {
-                val += AskForSum(AskType.FocusBreachCostAdjustment, delegate (BaseController bc)
+                cost += AskForSum(AskType.FocusBreachCostAdjustment, delegate (BaseController bc)
                 {
                     return bc.AskForFocusBreachCostAdjustment(breach);
                 });
-                return Math.Max(0, val.Value);
+                return Math.Max(0, cost.Value);
             }
             return null;
         }
