@@ -1596,17 +1596,17 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 {
                     if (OnShouldNotifyWillPerformActionInvoker != null && OnWillPerformActionInvoker != null)
                     {
-                        Delegate[] tArray = OnShouldNotifyWillPerformActionInvoker.GetInvocationList();
-                        Delegate[] dArray = OnWillPerformActionInvoker.GetInvocationList();
+                        Delegate[] filters = OnShouldNotifyWillPerformActionInvoker.GetInvocationList();
+                        Delegate[] handlers = OnWillPerformActionInvoker.GetInvocationList();
                         // The filter delegates and the handler delegates are paired by position.
                         // The j-th filter decides whether the j-th handler runs. Both events must
                         // be subscribed in the same order and the same number of times, or the
                         // wrong handler runs or the index goes out of range.
-                        for (int j = 0; j < tArray.Length; j++)
+                        for (int j = 0; j < filters.Length; j++)
                         {
-                            if ((tArray[j] as GameControllerShouldNotifyActionEvent)(action))
+                            if ((filters[j] as GameControllerShouldNotifyActionEvent)(action))
                             {
-                                IEnumerator coroutine = (dArray[j] as GameControllerActionEvent)(action);
+                                IEnumerator coroutine = (handlers[j] as GameControllerActionEvent)(action);
                                 ExhaustCoroutine(coroutine);
                                 yield return StartCoroutine(coroutine);
                             }
@@ -1679,13 +1679,13 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                             {
                                 if (OnShouldNotifyDidPerformActionInvoker != null && OnDidPerformActionInvoker != null)
                                 {
-                                    Delegate[] tArray = OnShouldNotifyDidPerformActionInvoker.GetInvocationList();
-                                    Delegate[] dArray = OnDidPerformActionInvoker.GetInvocationList();
-                                    for (int j = 0; j < tArray.Length; j++)
+                                    Delegate[] filters = OnShouldNotifyDidPerformActionInvoker.GetInvocationList();
+                                    Delegate[] handlers = OnDidPerformActionInvoker.GetInvocationList();
+                                    for (int j = 0; j < filters.Length; j++)
                                     {
-                                        if ((tArray[j] as GameControllerShouldNotifyActionEvent)(action))
+                                        if ((filters[j] as GameControllerShouldNotifyActionEvent)(action))
                                         {
-                                            IEnumerator coroutine = (dArray[j] as GameControllerActionEvent)(action);
+                                            IEnumerator coroutine = (handlers[j] as GameControllerActionEvent)(action);
                                             ExhaustCoroutine(coroutine);
                                             yield return StartCoroutine(coroutine);
                                         }
