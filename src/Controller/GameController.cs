@@ -2216,8 +2216,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             if (spellController is SpellPlayerCardController)
             {
-                SpellPlayerCardController player = spellController as SpellPlayerCardController;
-                return new PrepSpellAction(this, source, magePreppingSpell, player, destinationBreach, additionalBreaches);
+                SpellPlayerCardController spell = spellController as SpellPlayerCardController;
+                return new PrepSpellAction(this, source, magePreppingSpell, spell, destinationBreach, additionalBreaches);
             }
             Log.Warning("Attempted to prep a non-spell card to a breach");
             return null;
