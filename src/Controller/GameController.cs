@@ -2877,15 +2877,15 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// <summary>
         /// An optional spend adds a Continue so the mage can stop early.
         /// </summary>
-        public IEnumerator ActivateSpendCharges(BaseController source, MageController mageToGainCharges, int numberOfCharges, bool wait, List<SpendChargesActivation> storedResults = null, bool isOptional = false)
+        public IEnumerator ActivateSpendCharges(BaseController source, MageController mageToSpendCharges, int numberOfCharges, bool wait, List<SpendChargesActivation> storedResults = null, bool isOptional = false)
         {
-            SpendChargesActivation spendCharges = new SpendChargesActivation(this, source, new MageController[] { mageToGainCharges }, mageToGainCharges, numberOfCharges);
+            SpendChargesActivation spendCharges = new SpendChargesActivation(this, source, new MageController[] { mageToSpendCharges }, mageToSpendCharges, numberOfCharges);
             storedResults?.Add(spendCharges);
             List<Activation> activations = new List<Activation>();
             activations.Add(spendCharges);
             if (isOptional)
             {
-                activations.Add(CreateContinueActivation(source, mageToGainCharges, ContinueReason.FinishedSpendingCharges));
+                activations.Add(CreateContinueActivation(source, mageToSpendCharges, ContinueReason.FinishedSpendingCharges));
             }
             if (wait)
             {
