@@ -2065,8 +2065,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 {
                     yield break;
                 }
-                int? preview = null;
-                preview = GetDamageAmountPreview(preview, (source as CastSpellAction).SpellBeingCast, target, (source as CastSpellAction).SourceCastSpellActivation, false, true);
+                int? preview = GetDamageAmountPreview(null, (source as CastSpellAction).SpellBeingCast, target, (source as CastSpellAction).SourceCastSpellActivation, false, true);
                 if(preview == null)
                 {
                     yield break;
