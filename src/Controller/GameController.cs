@@ -3076,7 +3076,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         }
         public IEnumerator ActivateCastSpell(BaseController source, MageController mageCastingSpell, SpellPlayerCardController spellToCast, bool wait, List<CastSpellActivation> storedResults = null, int numberOfTimesToCastSpell = 1, bool isExclusive = false, ActivationGroup activationGroup = null, bool shouldDiscard = true, Func<SpellPlayerCardController, IEnumerator> castSpellResponse = null)
         {
-            IEnumerator coroutine = ActivateCastSpells(source, mageCastingSpell, spellToCast.ToEnumerable(), wait, storedResults, numberOfTimesToCastSpell, false, default(int?), shouldDiscard, castSpellResponse);
+            IEnumerator coroutine = ActivateCastSpells(source, mageCastingSpell, spellToCast.ToEnumerable(), wait, storedResults, numberOfTimesToCastSpell, false, null, shouldDiscard, castSpellResponse);
             ExhaustCoroutine(coroutine);
             yield return StartCoroutine(coroutine);
         }
