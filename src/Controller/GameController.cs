@@ -1281,30 +1281,30 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
                     // On a resumed game, this looks for the controller whose interrupted coroutine
                     // produced the last card reveal this turn, and resumes it.
-                    IEnumerable<BaseController> locationsWithCoroutines = FindControllersToAsk(AskType.CanContinueMidCoroutine);
+                    IEnumerable<BaseController> controllersWithCoroutines = FindControllersToAsk(AskType.CanContinueMidCoroutine);
                     NewCardKnowledgeJournalEntry lastKnowledgeReveal = FindJournalEntriesThisTurn<NewCardKnowledgeJournalEntry>(ckje => true).LastOrDefault();
 
                     // HasContinuableCoroutineFinished is read with .Value, so every controller
                     // listed for CanContinueMidCoroutine must return a value here.
-                    if (lastKnowledgeReveal != null && lastKnowledgeReveal.RevealingSource != null && locationsWithCoroutines.Any(cc => !cc.HasContinuableCoroutineFinished().Value && cc.BaseModel == lastKnowledgeReveal.RevealingSource))
+                    if (lastKnowledgeReveal != null && lastKnowledgeReveal.RevealingSource != null && controllersWithCoroutines.Any(cc => !cc.HasContinuableCoroutineFinished().Value && cc.BaseModel == lastKnowledgeReveal.RevealingSource))
                     {
-                        BaseController controllerToContinue = locationsWithCoroutines.Where(cc => !cc.HasContinuableCoroutineFinished().Value && cc.BaseModel == lastKnowledgeReveal.RevealingSource).First();
+                        BaseController controllerToContinue = controllersWithCoroutines.Where(cc => !cc.HasContinuableCoroutineFinished().Value && cc.BaseModel == lastKnowledgeReveal.RevealingSource).First();
                         PlayCardJournalEntry lastCardPlay = FindJournalEntriesThisTurn<PlayCardJournalEntry>(pcje => true).LastOrDefault();
                         CastSpellJournalEntry lastSpellCast = FindJournalEntriesThisTurn<CastSpellJournalEntry>(pcje => true).LastOrDefault();
 
                         // If that card was played or cast this turn from a source that can also
                         // resume, the source resumes and passes the card in, so the outer effect
                         // finishes too. Otherwise the card's own coroutine resumes alone.
-                        if (controllerToContinue.IsCardController && lastCardPlay != null && lastCardPlay.CardPlayed == (controllerToContinue as CardController).Card && lastCardPlay.PlaySource != null && locationsWithCoroutines.Any(cc => cc.BaseModel == lastCardPlay.PlaySource))
+                        if (controllerToContinue.IsCardController && lastCardPlay != null && lastCardPlay.CardPlayed == (controllerToContinue as CardController).Card && lastCardPlay.PlaySource != null && controllersWithCoroutines.Any(cc => cc.BaseModel == lastCardPlay.PlaySource))
                         {
-                            coroutine = locationsWithCoroutines.Where(cc => cc.BaseModel == lastCardPlay.PlaySource).First().ContinueMidCoroutine(controllerToContinue);
+                            coroutine = controllersWithCoroutines.Where(cc => cc.BaseModel == lastCardPlay.PlaySource).First().ContinueMidCoroutine(controllerToContinue);
                             ExhaustCoroutine(coroutine);
                             yield return StartCoroutine(coroutine);
 
                         }
-                        else if(controllerToContinue.IsCardController && lastSpellCast != null && lastSpellCast.SpellCast == (controllerToContinue as CardController).Card && lastSpellCast.CastSource != null && locationsWithCoroutines.Any(cc => cc.BaseModel == lastSpellCast.CastSource))
+                        else if(controllerToContinue.IsCardController && lastSpellCast != null && lastSpellCast.SpellCast == (controllerToContinue as CardController).Card && lastSpellCast.CastSource != null && controllersWithCoroutines.Any(cc => cc.BaseModel == lastSpellCast.CastSource))
                         {
-                            coroutine = locationsWithCoroutines.Where(cc => cc.BaseModel == lastSpellCast.CastSource).First().ContinueMidCoroutine(controllerToContinue);
+                            coroutine = controllersWithCoroutines.Where(cc => cc.BaseModel == lastSpellCast.CastSource).First().ContinueMidCoroutine(controllerToContinue);
                             ExhaustCoroutine(coroutine);
                             yield return StartCoroutine(coroutine);
                         }
