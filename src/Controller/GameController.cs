@@ -903,7 +903,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// </summary>
         private Dictionary<BaseController, T> AskControllersForAllAnswers<T>(AskType askType, Func<BaseController, T?> questionToAsk, Func<BaseController, bool> controllerCriteria = null) where T : struct, IComparable
         {
-            Dictionary<BaseController, T> questions = new Dictionary<BaseController, T>();
+            Dictionary<BaseController, T> answers = new Dictionary<BaseController, T>();
             if (_askList.ContainsKey(askType))
             {
                 foreach (BaseController bc in FindControllersToAsk(askType, controllerCriteria))
@@ -911,11 +911,11 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                     T? answer = questionToAsk(bc);
                     if (answer != null)
                     {
-                        questions.Add(bc, answer.Value);
+                        answers.Add(bc, answer.Value);
                     }
                 }
             }
-            return questions;
+            return answers;
         }
         public IEnumerable<BaseController> FindControllersToAsk(AskType askType, Func<BaseController, bool> controllerCriteria = null)
         {
@@ -954,14 +954,14 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         private int? AskForSetDamageAmount(int? damageAmount = null, SpellPlayerCardController spellToCast = null, DamageTargetController target = null)
         {
             int? lowestDamageVal = null;
-            foreach(var question in AskControllersForAllAnswers<int>(AskType.SetDamageAmount, delegate (BaseController c)
+            foreach(var answer in AskControllersForAllAnswers<int>(AskType.SetDamageAmount, delegate (BaseController c)
                 {
                     return c.AskForSetDamageAmount(damageAmount, spellToCast, target);
                 }))
             {
-                if(!lowestDamageVal.HasValue || lowestDamageVal.Value > question.Value)
+                if(!lowestDamageVal.HasValue || lowestDamageVal.Value > answer.Value)
                 {
-                    lowestDamageVal = question.Value;
+                    lowestDamageVal = answer.Value;
                 }
             }
             return lowestDamageVal;
