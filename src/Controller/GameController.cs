@@ -1859,8 +1859,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 }
                 foreach (LocationController owner in fromLocations)
                 {
-                    IEnumerator coroutine;
-                    coroutine = CheckForAutoDiscardPlayerCards(owner, isOptional);
+                    IEnumerator coroutine = CheckForAutoDiscardPlayerCards(owner, isOptional);
                     ExhaustCoroutine(coroutine);
                     yield return StartCoroutine(coroutine);
                 }
