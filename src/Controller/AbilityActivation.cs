@@ -13,8 +13,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller {
         public override string InstanceIdentifier { get { return "Ability-" + this.MageToUseAbility.Identifier + "-"; } }
         #endregion Properties
 
-        public AbilityActivation(GameController gameController, BaseController source, IEnumerable<MageController> decisionMakers, MageController mageToCharge) : base(gameController, source, decisionMakers, false, false, true) {
-            this.MageToUseAbility = mageToCharge;
+        public AbilityActivation(GameController gameController, BaseController source, IEnumerable<MageController> decisionMakers, MageController mageToUseAbility) : base(gameController, source, decisionMakers, false, false, true) {
+            this.MageToUseAbility = mageToUseAbility;
         }
 
         /// <summary>
