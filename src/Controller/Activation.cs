@@ -412,8 +412,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 						var activationsAtTimeOfRecording = new List<string>();
 						foreach(var activation in this.GameController.Activations)
 						{
-							var isEnabled = activation.IsEnabled ? "" : "-[Disabled]";
-							var activationTypeAndIdentifier = activation.GetType().Name + "-" + activation.InstanceIdentifier + isEnabled;
+							var disabledSuffix = activation.IsEnabled ? "" : "-[Disabled]";
+							var activationTypeAndIdentifier = activation.GetType().Name + "-" + activation.InstanceIdentifier + disabledSuffix;
 							activationsAtTimeOfRecording.Add(activationTypeAndIdentifier);
 						}
 						Journal.RecordUseActivationJournalEntry(
