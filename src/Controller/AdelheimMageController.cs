@@ -60,7 +60,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             // Removing this mage's pending ability activations keeps the ability from being used
             // twice on the same play.
-            GameController.Deactivate(this, (a) => a is AbilityActivation && ((a as AbilityActivation).MageToUseAbility as MageController) == this);
+            GameController.Deactivate(this, (a) => a is AbilityActivation && (a as AbilityActivation).MageToUseAbility == this);
 
             if (_playCardAction != null && !_playCardAction.IsResolved())
             {
