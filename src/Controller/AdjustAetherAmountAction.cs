@@ -112,7 +112,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                     verbTense = AdjustmentValue > 0 ? "gains" : "spends";
                 }
 
-                string aetherNum = ((int)Math.Abs(AdjustmentValue)).ToString();
+                string aetherNum = Math.Abs(AdjustmentValue).ToString();
                 string spendAetherTypeText = "";
 
                 if (AdjustmentValue > 0 && SpendAetherTypes != null && SpendAetherTypes.Any())
