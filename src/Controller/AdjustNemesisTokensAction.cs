@@ -55,12 +55,12 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             {
                 verb = this.AdjustmentActual > 0 ? "gains" : "removes";
             }
-            string val = Math.Abs(this.AdjustmentActual).ToString();
+            string amountString = Math.Abs(this.AdjustmentActual).ToString();
             // A nemesis with no token title gets the generic word only.
             string tokenTitle = this.NemesisController.NemesisTokenTitle != null ? this.NemesisController.NemesisTokenTitle + " " : "";
             // Singular is used for exactly one token; zero and counts above one use the plural.
             string plural = Math.Abs(this.AdjustmentActual) > 1 ? "tokens" : "token";
-            return this.NemesisController.Title + " " + verb + " " + val + " " + tokenTitle + plural + ".";
+            return this.NemesisController.Title + " " + verb + " " + amountString + " " + tokenTitle + plural + ".";
         }
     }
 }
