@@ -422,56 +422,47 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// </summary>
         public virtual int? AskForDamageAdjustmentAmount(int? damageAmount = default(int?), SpellPlayerCardController spellToCast = null, DamageTargetController target = null, CastSpellActivation activation = null, bool duringCast = false, bool assumeMaximumPossible = true)
         {
-            int? result = null;
-            return result;
+            return null;
         }
 
         public virtual int? AskForSetDamageAmount(int? damageAmount = default(int?), SpellPlayerCardController spellToCast = null, DamageTargetController target = null)
         {
-            int? result = null;
-            return result;
+            return null;
         }
 
         public virtual int? AskForFocusBreachCostAdjustment(BreachController breach)
         {
-            int? result = null;
-            return result;
+            return null;
         }
 
         public virtual int? AskForOpenBreachCostAdjustment(BreachController breach)
         {
-            int? result = null;
-            return result;
+            return null;
         }
 
         public virtual bool? AskIfCanDealDamage(IDamageSource source, int amount, DamageTargetController target)
         {
-            bool? result = null;
-            return result;
+            return null;
         }
 
         public virtual bool? AskIfSpellCanBePreppedToClosedBreach(SpellPlayerCardController spell, BreachController breach)
         {
-            bool? result = null;
-            return result;
+            return null;
         }
 
         public virtual int? AskForMaxNumberOfSpellsForBreach(BreachController breach)
         {
-            int? result = null;
-            return result;
+            return null;
         }
 
         public virtual bool? AskIfAddsSupplyPile()
         {
-            bool? result = null;
-            return result;
+            return null;
         }
 
         public virtual int? AskForMageDrawHandSizeAdjustment(MageController mage)
         {
-            int? result = null;
-            return result;
+            return null;
         }
 
         /// <summary>
@@ -479,14 +470,12 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         /// </summary>
         public virtual IEnumerable<LocationController> GetAdditionalSupplyPiles()
         {
-            IEnumerable<LocationController> result = null;
-            return result;
+            return null;
         }
 
         public virtual DamageTargetController AskIfMustDealDamageToTarget(IDamageSource damageSource, SelectTargetReason reason)
         {
-            DamageTargetController result = null;
-            return result;
+            return null;
         }
         #endregion Ask virtual methods
 
@@ -638,8 +627,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         }
         public ITrigger AddTrigger<T>(Func<T, bool> criteria, Func<T, IEnumerator> response, TriggerTiming triggerTiming, TriggerPriority triggerPriority = TriggerPriority.Standard, bool isOutOfPlayTrigger = false) where T : GameAction
         {
-            ITrigger result = GameController.AddTrigger(this, criteria, response, triggerTiming, triggerPriority, isOutOfPlayTrigger);
-            return result;
+            return GameController.AddTrigger(this, criteria, response, triggerTiming, triggerPriority, isOutOfPlayTrigger);
         }
 
         public void AddDamageSourceTrigger(Func<DealDamageAction, bool> criteria, Func<DealDamageAction, IEnumerator> response)
