@@ -42,7 +42,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			// Runs before a husk is added while 15 are already on the track. The add is cancelled
 			// and Gravehold takes 1 instead, so this controller never grows the track past 15.
 			AddTrigger<AddNemesisSpecificTargetAction>((AddNemesisSpecificTargetAction at) => at.SourceController == this && this.HuskTrack.Count >= 15,
-				new Func<AddNemesisSpecificTargetAction, IEnumerator>(this.GraveholdDamageResponse), TriggerTiming.Before);
+				this.GraveholdDamageResponse, TriggerTiming.Before);
 
 			// Offers the player a split whenever ShouldSplitDamage holds.
 			AddDamageSourceTrigger((DealDamageAction dd) => ShouldSplitDamage(dd), (DealDamageAction dd) => SplitDamageResponse(dd));
@@ -53,7 +53,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			CastSpellActivation castSpellActivation = dd.SourceCastSpellAction != null ? dd.SourceCastSpellAction.SourceCastSpellActivation : null;
 			// For a cast spell no amount is passed, so the preview works from the cast activation
 			// rather than dd.Amount.
-			int? originalAmount = new int?(dd.Amount);
+			int? originalAmount = dd.Amount;
             if (castSpellActivation != null)
                 originalAmount = null;
 			// Applies only to original damage on a husk while more than one husk exists, and only
@@ -142,14 +142,14 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             {
                 // Candidates come from current life; ties leave several, and the player picks one.
                 IEnumerable<MageController> viableMages = GameController.GetMageWithMostOrLeast(TurnTakerWithMostReason.CurrentLife, false);
-                IEnumerator selectCardCoroutine = GameController.SelectTargetAndDealDamage(this, this, 3, (DamageTargetController dt) => viableMages.Contains(dt), SelectTargetReason.PlayerToSufferDamage);
-                GameController.ExhaustCoroutine(selectCardCoroutine);
-                yield return GameController.StartCoroutine(selectCardCoroutine);
+                IEnumerator coroutine = GameController.SelectTargetAndDealDamage(this, this, 3, (DamageTargetController dt) => viableMages.Contains(dt), SelectTargetReason.PlayerToSufferDamage);
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
 
                 // Removes the last husk, the opposite end from RemoveHusks.
-                selectCardCoroutine = this.RemoveHusk(this.HuskTrack.Last());
-                GameController.ExhaustCoroutine(selectCardCoroutine);
-                yield return GameController.StartCoroutine(selectCardCoroutine);
+                coroutine = this.RemoveHusk(this.HuskTrack.Last());
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
             }
             else
             {
@@ -183,10 +183,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			}
 			int originalDamageAmount = dd.Amount;
 			CastSpellActivation castSpellActivation = dd.SourceCastSpellAction != null ? dd.SourceCastSpellAction.SourceCastSpellActivation : null;
-			int? num = this.GameController.GetDamageAmountPreview(new int?(dd.Amount), dd.SourceSpellController, null, castSpellActivation, true, false);
-			if (num != null)
+			int? previewAmount = this.GameController.GetDamageAmountPreview(dd.Amount, dd.SourceSpellController, null, castSpellActivation, true, false);
+			if (previewAmount != null)
 			{
-				originalDamageAmount = num.Value;
+				originalDamageAmount = previewAmount.Value;
 			}
 			// Husks hit is the smaller of the previewed damage and the husk count. For example, 3
 			// damage on 5 husks hits 3, and 4 damage on 2 husks hits 2.
