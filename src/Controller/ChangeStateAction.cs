@@ -66,7 +66,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 }
                 // Any override of the next state is used up by this change and cleared, so it
                 // cannot carry into a later change.
-                Game.SetOverrideNextState((State)null);
+                Game.SetOverrideNextState(null);
 
                 if (ToStateController.UsesEnterState)
                 {
