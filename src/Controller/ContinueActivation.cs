@@ -26,16 +26,15 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             IsSelfDeactivating = false;
         }
 
-        protected void CheckForSelfDeactivation(IEnumerable<Activation> activation)
+        protected void CheckForSelfDeactivation(IEnumerable<Activation> deactivated)
         {
             if (IsProceeding) return;
             // Checks whether any other non-persistent activation is still enabled or is disabled
             // only by some source.
-            bool flag = GameController.Activations.Any(a => !a.IsPersistent && (a.IsEnabled || a.IsDisabledBySomeSource()) && a != this);
+            bool othersRemain = GameController.Activations.Any(a => !a.IsPersistent && (a.IsEnabled || a.IsDisabledBySomeSource()) && a != this);
             // When nothing else remains, it deactivates itself without a player choice, except for
             // the night phase continue.
-            bool flag2 = !activation.Contains(this) && ContinueReason != ContinueReason.NightPhase && !flag;
-            if (flag2)
+            if (!deactivated.Contains(this) && ContinueReason != ContinueReason.NightPhase && !othersRemain)
             {
                 // The flag keeps a self-triggered deactivation from being journaled as if a player
                 // had used it.
@@ -70,16 +69,16 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             if (!IsSelfDeactivating) {
                 RecordUseActivationJournalEntry();
             }
-            IEnumerable<Activation> enumerable = FindActivations(a => !a.IsExclusive && !a.IsPersistent);
+            IEnumerable<Activation> toDeactivate = FindActivations(a => !a.IsExclusive && !a.IsPersistent);
             if (IsGrouped)
             {
-                enumerable = enumerable.Where(a => a.ActivationGroup == ActivationGroup);
+                toDeactivate = toDeactivate.Where(a => a.ActivationGroup == ActivationGroup);
             }
 
             // Exclusive activations are always cleared. Non-exclusive, non-persistent ones are
             // cleared too, but only within this activation's group when it is grouped.
             GameController.Deactivate(this, a => a.IsExclusive);
-            GameController.Deactivate(this, enumerable);
+            GameController.Deactivate(this, toDeactivate);
         }
 
 		public override void OnDeactivation()
