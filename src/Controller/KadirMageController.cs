@@ -35,7 +35,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         private IEnumerator ResetPrepSpellsTurnIndexResponse(ChangeStateAction action)
         {
-            PrepSpellsTurnIndex = default(int?);
+            PrepSpellsTurnIndex = null;
             yield return null;
         }
 
@@ -60,12 +60,11 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         public override int? AskForMaxNumberOfSpellsForBreach(BreachController breach)
         {
-            int? aNonValue = null;
             // Only an open breach gets the raised limit of two, and only during the turn the
             // ability was used; otherwise null defers to the normal limit.
             if (PrepSpellsTurnIndex == GameController.TurnIndex && breach.IsOpen)
                 return 2;
-            return aNonValue;
+            return null;
         }
     }
 }
