@@ -206,7 +206,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             get
             {
-                return FindCardControllers(Mage.GetAllCards()).Cast<CardController>();
+                return FindCardControllers(Mage.GetAllCards());
             }
         }
         public int NumberOfPreppedSpells
