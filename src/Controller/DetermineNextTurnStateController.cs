@@ -52,15 +52,15 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             // The flipped card lands on top of the discard. GetNextStateController reads
             // TurnOrderDiscard.TopCard to pick the next turn, so nothing may be put on top of it
             // before then.
-            GameAction a = this.GameController.MoveCard(this, this.TurnOrderDeck.TopCard, this.TurnOrderDiscard, MoveCardReason.DetermineNextTurnTaker);
-            coroutine = this.GameController.DoAction(a);
+            GameAction flipAction = this.GameController.MoveCard(this, this.TurnOrderDeck.TopCard, this.TurnOrderDiscard, MoveCardReason.DetermineNextTurnTaker);
+            coroutine = this.GameController.DoAction(flipAction);
             this.GameController.ExhaustCoroutine(coroutine);
             yield return this.GameController.StartCoroutine(coroutine);
 
 
-            if (a != null && a is MoveCardAction && (a as MoveCardAction).CardBeingMoved is TurnOrderCardController)
+            if (flipAction != null && flipAction is MoveCardAction && (flipAction as MoveCardAction).CardBeingMoved is TurnOrderCardController)
             {
-                MoveCardAction mca = a as MoveCardAction;
+                MoveCardAction mca = flipAction as MoveCardAction;
                 TurnOrderCardController topCard = mca.CardBeingMoved as TurnOrderCardController;
                 // A wild card names no turn taker, so the mages pick one. The choice is stored on
                 // the card only if someone was actually selected.
@@ -79,7 +79,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             }
             else
             {
-                Log.Error(String.Format("DetermineNextTurnStateController: either MoveCardAction was null or its CardBeingMoved wasn't a TurnOrderCardController: {0}", a));
+                Log.Error(String.Format("DetermineNextTurnStateController: either MoveCardAction was null or its CardBeingMoved wasn't a TurnOrderCardController: {0}", flipAction));
             }
         }
 
