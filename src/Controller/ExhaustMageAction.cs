@@ -29,34 +29,34 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 IDamageSource damageSource = (SourceController as DealDamageAction).DamageSource;
                 // The amount is -2 times the mage's current life. Example: life -3 gives 6 damage
                 // to Gravehold. Life is read here, so it must still be set at this point.
-                var killMage = GameController.DealDamage(this, damageSource, -2 * (int)MageToExhaust.Life, GraveholdController, null, null, null);
-                GameController.ExhaustCoroutine(killMage);
-                yield return GameController.StartCoroutine(killMage);
+                var coroutine = GameController.DealDamage(this, damageSource, -2 * (int)MageToExhaust.Life, GraveholdController, null, null, null);
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
 
                 // clear life
                 MageToExhaust.Mage.SetLife(null);
 
                 // unleash twice
                 GameAction unleash = GameController.Unleash(this);
-                killMage = GameController.DoAction(unleash, true, true);
-                GameController.ExhaustCoroutine(killMage);
-                yield return GameController.StartCoroutine(killMage);
+                coroutine = GameController.DoAction(unleash, true, true);
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
 
                 unleash = GameController.Unleash(this);
-                killMage = GameController.DoAction(unleash, true, true);
-                GameController.ExhaustCoroutine(killMage);
-                yield return GameController.StartCoroutine(killMage);
+                coroutine = GameController.DoAction(unleash, true, true);
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
 
                 // destroy a breach
-                killMage = GameController.SelectAndDestroyBreach(this, MageToExhaust, null, null);
-                GameController.ExhaustCoroutine(killMage);
-                yield return GameController.StartCoroutine(killMage);
+                coroutine = GameController.SelectAndDestroyBreach(this, MageToExhaust, null, null);
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
 
                 // remove all charges
                 GameAction adjustCharges = GameController.AdjustCharges(this, MageToExhaust, -MageToExhaust.Charges, true);
-                killMage = GameController.DoAction(adjustCharges, true, true);
-                GameController.ExhaustCoroutine(killMage);
-                yield return GameController.StartCoroutine(killMage);
+                coroutine = GameController.DoAction(adjustCharges, true, true);
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
             }
             else
             {
