@@ -19,10 +19,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			if (mageCardsInDiscard.Any())
 			{
 				List<SelectCardActivation> storedResults = new List<SelectCardActivation>();
-				IEnumerator selectCardsCoroutine = GameController.ActivateSelectCard(this, storedResults, mageCardsInDiscard, SelectCardReason.ShuffleIntoDeck);
+				IEnumerator coroutine = GameController.ActivateSelectCard(this, storedResults, mageCardsInDiscard, SelectCardReason.ShuffleIntoDeck);
 				
-                GameController.ExhaustCoroutine(selectCardsCoroutine);
-				yield return GameController.StartCoroutine(selectCardsCoroutine);
+                GameController.ExhaustCoroutine(coroutine);
+				yield return GameController.StartCoroutine(coroutine);
 
 				CardController selectedCard = GetSelectedCard(storedResults);
 				if (selectedCard != null)
@@ -30,16 +30,16 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 					// The card is moved in and the deck is shuffled as two separate actions, so
 					// the move finishes before the shuffle runs.
 					var moveCardAction = GameController.MoveCard(this, selectedCard, this.TurnOrderDeck, MoveCardReason.ShuffleCardsIntoLocation);
-                    selectCardsCoroutine = GameController.DoAction(moveCardAction);
+                    coroutine = GameController.DoAction(moveCardAction);
 					
-                    GameController.ExhaustCoroutine(selectCardsCoroutine);
-					yield return GameController.StartCoroutine(selectCardsCoroutine);
+                    GameController.ExhaustCoroutine(coroutine);
+					yield return GameController.StartCoroutine(coroutine);
 						
 					var shuffleCardsAction = GameController.ShuffleCards(this, this.TurnOrderDeck);
-                    selectCardsCoroutine = GameController.DoAction(shuffleCardsAction);
+                    coroutine = GameController.DoAction(shuffleCardsAction);
 					
-                    GameController.ExhaustCoroutine(selectCardsCoroutine);
-					yield return GameController.StartCoroutine(selectCardsCoroutine);
+                    GameController.ExhaustCoroutine(coroutine);
+					yield return GameController.StartCoroutine(coroutine);
 
 					MageController target = null;
 					// Maps the card to a mage by seat position. This relies on MageControllers
@@ -67,10 +67,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 					if (target != null)
                     {
                         // The 1 damage lands only after the card is back in the deck and shuffled.
-                        selectCardsCoroutine = GameController.DealDamage(this, this, 1, target);
+                        coroutine = GameController.DealDamage(this, this, 1, target);
 						
-                        GameController.ExhaustCoroutine(selectCardsCoroutine);
-						yield return GameController.StartCoroutine(selectCardsCoroutine);
+                        GameController.ExhaustCoroutine(coroutine);
+						yield return GameController.StartCoroutine(coroutine);
 					}
 				}
 			}
