@@ -87,31 +87,31 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         public override IEnumerator Unleash()
         {
             List<SelectTurnTakerActivation> storedResults = new List<SelectTurnTakerActivation>();
-            var targetCoroutine = GameController.ActivateSelectTurnTaker(this, storedResults, this.MageControllers, SelectTurnTakerReason.NemesisUnique);
-            GameController.ExhaustCoroutine(targetCoroutine);
-            yield return this.GameController.StartCoroutine(targetCoroutine);
+            var coroutine = GameController.ActivateSelectTurnTaker(this, storedResults, this.MageControllers, SelectTurnTakerReason.NemesisUnique);
+            GameController.ExhaustCoroutine(coroutine);
+            yield return this.GameController.StartCoroutine(coroutine);
 
             TurnTakerController selectedTT = GetSelectedTurnTaker(storedResults);
             if (selectedTT != null)
             {
                 // The corruption goes into the deck before the discard is added, so the following
                 // shuffle mixes it in with both.
-                targetCoroutine = this.CrookedMaskGainCorruption(selectedTT.Deck);
-                GameController.ExhaustCoroutine(targetCoroutine);
-                yield return GameController.StartCoroutine(targetCoroutine);
+                coroutine = this.CrookedMaskGainCorruption(selectedTT.Deck);
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
 
                 // The whole discard pile moves, so an empty discard adds nothing, but the deck is
                 // still shuffled.
                 var cardsToMove = selectedTT.Discard.CardControllers;
                 var moveAction = this.GameController.BulkMoveCards(this, cardsToMove, selectedTT.Deck, MoveCardReason.ShuffleCardsIntoLocation, true);
-                targetCoroutine = GameController.DoAction(moveAction);
-                GameController.ExhaustCoroutine(targetCoroutine);
-                yield return GameController.StartCoroutine(targetCoroutine);
+                coroutine = GameController.DoAction(moveAction);
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
 
                 var shuffleAction = GameController.ShuffleCards(this, selectedTT.Deck);
-                targetCoroutine = GameController.DoAction(shuffleAction);
-                GameController.ExhaustCoroutine(targetCoroutine);
-                yield return GameController.StartCoroutine(targetCoroutine);
+                coroutine = GameController.DoAction(shuffleAction);
+                GameController.ExhaustCoroutine(coroutine);
+                yield return GameController.StartCoroutine(coroutine);
             }
 		}
 
