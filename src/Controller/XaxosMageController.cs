@@ -56,9 +56,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
             List<RevealCardsAction> storedReveals = new List<RevealCardsAction>();
 			// Reveal results come back through storedReveals, not the coroutine.
-			IEnumerator CoroutineA = GameController.RevealTopCardsOfLocation(this, TurnOrderDeck, null, storedReveals);
-			GameController.ExhaustCoroutine(CoroutineA);
-			yield return GameController.StartCoroutine(CoroutineA);
+			IEnumerator revealCoroutine = GameController.RevealTopCardsOfLocation(this, TurnOrderDeck, null, storedReveals);
+			GameController.ExhaustCoroutine(revealCoroutine);
+			yield return GameController.StartCoroutine(revealCoroutine);
 
 			if (storedReveals != null && storedReveals.Any())
 			{
@@ -69,10 +69,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 					// The selection count equals the number of revealed cards, so every revealed
 					// card goes back to position 0 of the turn order deck, one at a time in the
 					// chosen order.
-					IEnumerator CoroutineB = GameController.SelectCardsAndDoAction(this, revealedCards, (CardController cc)
+					IEnumerator returnCoroutine = GameController.SelectCardsAndDoAction(this, revealedCards, (CardController cc)
 						=> GameController.DoAction(GameController.MoveCard(this, cc, TurnOrderDeck, MoveCardReason.ReturnOrReplaceCard, 0)), SelectCardReason.ReturnToDeck, null, revealedCards.Count());
-					GameController.ExhaustCoroutine(CoroutineB);
-					yield return GameController.StartCoroutine(CoroutineB);
+					GameController.ExhaustCoroutine(returnCoroutine);
+					yield return GameController.StartCoroutine(returnCoroutine);
 				}
 			}
 
