@@ -47,17 +47,17 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             // not add cards again.
             if (GameController.Game.TurnIndex == 0)
             {
-                List<PlayerCardDefinition> list = DefinitionCache.GetSpellDefinitions((s) => GameController.AllowedSupplyIdentifiers == null || GameController.AllowedSupplyIdentifiers.Contains(s));
+                List<PlayerCardDefinition> spellDefinitions = DefinitionCache.GetSpellDefinitions((s) => GameController.AllowedSupplyIdentifiers == null || GameController.AllowedSupplyIdentifiers.Contains(s));
                 // Sorted distinct costs of the allowed spells, used to clamp costs that fall
                 // outside the available range.
-                var costRange = list.Select(cd => cd.Cost).Distinct().OrderBy(i => i).ToList();
+                var costRange = spellDefinitions.Select(cd => cd.Cost).Distinct().OrderBy(i => i).ToList();
 
                 // One card per cost from 8 down to 2, so seven cards in total when every cost has
                 // a match.
                 for (int cost = 8; cost >= 2; cost--)
                 {
                     int spellCost = cost;
-                    var cardsOfRightCost = list.Where(s => s.Cost == spellCost);
+                    var cardsOfRightCost = spellDefinitions.Where(s => s.Cost == spellCost);
                     if (!cardsOfRightCost.Any())
                     {
                         // A cost below the cheapest available takes the cheapest instead; for
@@ -75,7 +75,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                             Log.Warning("There should be a spell of cost " + spellCost + " but there wasn't.");
                             cardsOfRightCost.TakeRandom(1, GameController.RNG);
                         }
-                        cardsOfRightCost = list.Where(s => s.Cost == spellCost);
+                        cardsOfRightCost = spellDefinitions.Where(s => s.Cost == spellCost);
                     }
                     PlayerCardDefinition playerCardDefinition = cardsOfRightCost.TakeRandom(1, GameController.RNG).FirstOrDefault();
                     // Null when no spell matches the cost, in which case that slot is skipped.
@@ -103,10 +103,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             yield return GameController.StartCoroutine(activateCastSpellsEnumerator);
             // Only the first activation that actually cast is destroyed; if nothing was cast,
             // nothing is destroyed.
-            var castPrepTo = storedResults.Where(ca => ca.NumberOfTimesCast > 0).FirstOrDefault();
-            if (castPrepTo != null)
+            var castActivation = storedResults.Where(ca => ca.NumberOfTimesCast > 0).FirstOrDefault();
+            if (castActivation != null)
             {
-                var prepToCast = castPrepTo.SpellToCast;
+                var prepToCast = castActivation.SpellToCast;
                 GameAction destroyAction = GameController.DestroyCard(this, prepToCast, this);
                 activateCastSpellsEnumerator = GameController.DoAction(destroyAction, true, true);
                 GameController.ExhaustCoroutine(activateCastSpellsEnumerator);
