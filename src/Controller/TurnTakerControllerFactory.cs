@@ -48,10 +48,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                         {
                             // The type needs a (GameController, TurnTaker) constructor; a failed
                             // creation is logged and the default is used instead.
-                            var tak = Activator.CreateInstance(type, gameController, turnTaker);
-                            if (tak != null && tak is TurnTakerController)
+                            var turnTakerControllerObject = Activator.CreateInstance(type, gameController, turnTaker);
+                            if (turnTakerControllerObject != null && turnTakerControllerObject is TurnTakerController)
                             {
-                                turnTakerController = (TurnTakerController)tak;
+                                turnTakerController = (TurnTakerController)turnTakerControllerObject;
                             }
                         }
                     }
