@@ -221,9 +221,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             {
                 // The cost is read from the top card at this point, before the gain removes that
                 // card from the pile.
-                IEnumerator spend2 = GameController.DoAction(GameController.SpendAether(this, MageToGainCard, PlayerCardToGain.Cost, PlayerCardToGain.AetherTypes), true, true);
-                GameController.ExhaustCoroutine(spend2);
-                yield return GameController.StartCoroutine(spend2);
+                IEnumerator spend = GameController.DoAction(GameController.SpendAether(this, MageToGainCard, PlayerCardToGain.Cost, PlayerCardToGain.AetherTypes), true, true);
+                GameController.ExhaustCoroutine(spend);
+                yield return GameController.StartCoroutine(spend);
             }
 
             // GainCard may return an action that is not a GainCardAction; only GainCardAction
@@ -241,8 +241,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             // pile leaves no stale card.
             if (storedResults.Any(gc => gc.IsSuccessful))
             {
-                PlayerCardController pcc = storedResults.Where(gc => gc.IsSuccessful).First().CardToGain;
-                CardThatWasGained = pcc;
+                CardThatWasGained = storedResults.Where(gc => gc.IsSuccessful).First().CardToGain;
             }
         }
 
