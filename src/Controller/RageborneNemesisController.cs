@@ -66,8 +66,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
                 // The played card goes back into the strike deck, so the deck keeps its size
                 // across strikes.
-                GameAction action2 = GameController.MoveCard(this, cardController, this.NemesisSpecificDeck, MoveCardReason.ResolvingEffect, null, null);
-                coroutine = base.GameController.DoAction(action2);
+                GameAction returnAction = GameController.MoveCard(this, cardController, this.NemesisSpecificDeck, MoveCardReason.ResolvingEffect, null, null);
+                coroutine = base.GameController.DoAction(returnAction);
                 base.GameController.ExhaustCoroutine(coroutine);
                 yield return base.GameController.StartCoroutine(coroutine);
 
