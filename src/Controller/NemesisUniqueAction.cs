@@ -28,8 +28,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             // The text comes from the nemesis itself and does not change with past. Example:
             // "Rageborne ... !" reads the same in both tenses.
-            string verbTense = (this.NemesisController.NemesisUniqueActionString);
-            return NemesisController.Title + " " + verbTense + "!";
+            string actionText = this.NemesisController.NemesisUniqueActionString;
+            return NemesisController.Title + " " + actionText + "!";
         }
 
         public override string ToString()
