@@ -132,14 +132,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 // runs to its end.
                 if (playerCardController.IsSpell)
                 {
-                    List<SpellPlayerCardController> spells = new List<SpellPlayerCardController>();
-                    spells.Add(playerCardController as SpellPlayerCardController);
                     GameController.ActivatePrepSpell(this, playerCardController as SpellPlayerCardController);
                 }
                 else
                 {
-                    List<PlayerCardController> cards = new List<PlayerCardController>();
-                    cards.Add(playerCardController);
                     IEnumerator coroutine = GameController.ActivatePlayCard(this, playerCardController, false);
                     GameController.ExhaustCoroutine(coroutine);
                     yield return GameController.StartCoroutine(coroutine);
