@@ -30,8 +30,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             {
                 // With no location given, the card goes to its owner's play area. A null card
                 // would still throw here after the warning above.
-                LocationController play = FindTurnTakerController(cardController.Card.OwnerLocation.OwnerTurnTaker).PlayArea;
-                PlayLocation = play;
+                PlayLocation = FindTurnTakerController(cardController.Card.OwnerLocation.OwnerTurnTaker).PlayArea;
             }
 
             // let's add the card's triggers now that we know we're going to play it, rather than in CardController constructor:
