@@ -60,8 +60,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             string verb = past ? "lost" : "loses";
             // The remaining-durability sentence is left out once the card has none left.
-            string turns = CardToReduce.Durability > 0 ? string.Format(" It has {0} durability remaining.", CardToReduce.Durability) : "";
-            return String.Format("{0} {1} {2} durability.{3}", CardToReduce.Title, verb, ReductionAmount, turns);
+            string remainingText = CardToReduce.Durability > 0 ? string.Format(" It has {0} durability remaining.", CardToReduce.Durability) : "";
+            return String.Format("{0} {1} {2} durability.{3}", CardToReduce.Title, verb, ReductionAmount, remainingText);
         }
     }
 }
