@@ -15,7 +15,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			var storedResults = new List<SelectTurnTakerActivation>();
 			// The choice is among AllyMageControllers. The 4 passed here matches the 4 cards drawn
 			// below.
-			IEnumerator selectTurnTaker = GameController.ActivateSelectTurnTaker(this, storedResults, AllyMageControllers, SelectTurnTakerReason.DrawCards, ((MageController)this).ToEnumerable<MageController>(), false, 4);
+			IEnumerator selectTurnTaker = GameController.ActivateSelectTurnTaker(this, storedResults, AllyMageControllers, SelectTurnTakerReason.DrawCards, this.ToEnumerable<MageController>(), false, 4);
 			GameController.ExhaustCoroutine(selectTurnTaker);
 			yield return GameController.StartCoroutine(selectTurnTaker);
 
