@@ -27,7 +27,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 						if (tiedMages.Count () > 1) {
 								List<SelectTurnTakerActivation> storedResults = new List<SelectTurnTakerActivation> ();
 								// Players may choose only among the tied mages.
-								persistentCoroutine = GameController.ActivateSelectTurnTaker (this, storedResults, tiedMages, SelectTurnTakerReason.SufferDamage, null, false, new int?(3));
+								persistentCoroutine = GameController.ActivateSelectTurnTaker (this, storedResults, tiedMages, SelectTurnTakerReason.SufferDamage, null, false, 3);
 								GameController.ExhaustCoroutine.Invoke (persistentCoroutine);
 								yield return GameController.StartCoroutine (persistentCoroutine);
 								mostLifeMage = GetSelectedMage (storedResults);
