@@ -46,7 +46,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		{
 			if (target == this && CarapaceQueen.HuskTrack.Any<DamageTargetController>())
 			{
-				return new int?(0);
+				return 0;
 			}
 			return base.AskForSetDamageAmount(damageAmount, spellToCast, target);
 		}
