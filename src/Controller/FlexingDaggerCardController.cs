@@ -34,10 +34,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		{
             // Offered only while some breach of the owner is closed, as only closed breaches take
             // a focus/open cost.
-            Effect G1 = new Effect(GameController, "Reduce next focus/open cost by {GainAether3}", () => SetTurnUsedResponse(GameController.TurnIndex, -3), () => OwnerMageController.BreachControllers.Any(bc => !bc.IsOpen));
-            Effect D = new Effect(GameController, "Destroy this & deal 1 damage", DealDamageResponse, null);
+            Effect reduceCostEffect = new Effect(GameController, "Reduce next focus/open cost by {GainAether3}", () => SetTurnUsedResponse(GameController.TurnIndex, -3), () => OwnerMageController.BreachControllers.Any(bc => !bc.IsOpen));
+            Effect destroyEffect = new Effect(GameController, "Destroy this & deal 1 damage", DealDamageResponse, null);
 
-            IEnumerator coroutine = GameController.ActivateSelectEffect(this, new Effect[] { G1, D });
+            IEnumerator coroutine = GameController.ActivateSelectEffect(this, new Effect[] { reduceCostEffect, destroyEffect });
             GameController.ExhaustCoroutine(coroutine);
             yield return GameController.StartCoroutine(coroutine);
         }
