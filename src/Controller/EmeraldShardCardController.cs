@@ -14,12 +14,12 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
 		public override IEnumerator Play()
 		{
-			List<Effect> list = new List<Effect>();
+			List<Effect> effects = new List<Effect>();
 			// The aether option always goes to the owner.
-			list.Add(new Effect(this.GameController, "Gain 1 {Aether}", () => this.GameController.DoAction(this.GameController.GainAether(this, this.OwnerMageController, 1, null), true, true), null));
+			effects.Add(new Effect(this.GameController, "Gain 1 {Aether}", () => this.GameController.DoAction(this.GameController.GainAether(this, this.OwnerMageController, 1, null), true, true), null));
 			// The life option's condition holds only when at least one mage has CanGainLife.
-			list.Add(new Effect(this.GameController, "Any player gains 1 life", new Func<IEnumerator>(this.GainLifeResponse), () => this.MageControllers.Any((MageController m) => m.CanGainLife)));
-			IEnumerator activate = this.GameController.ActivateSelectEffect(this, list, null, null, null);
+			effects.Add(new Effect(this.GameController, "Any player gains 1 life", this.GainLifeResponse, () => this.MageControllers.Any((MageController m) => m.CanGainLife)));
+			IEnumerator activate = this.GameController.ActivateSelectEffect(this, effects, null, null, null);
 			this.GameController.ExhaustCoroutine(activate);
 			yield return this.GameController.StartCoroutine(activate);
 			yield break;

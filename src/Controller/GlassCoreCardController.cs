@@ -14,10 +14,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		public override IEnumerator Play()
 		{
 			// The player picks one option. Only the aether option costs durability.
-			List<Effect> list = new List<Effect>();
-			list.Add(new Effect(this.GameController, "Gain 1 {Aether}", new Func<IEnumerator>(this.GainAetherResponse), null));
-			list.Add(new Effect(this.GameController, "Preserve durability", new Func<IEnumerator>(this.DoNothingResponse), null));
-			IEnumerator activate = this.GameController.ActivateSelectEffect(this, list, null, null, null);
+			List<Effect> effects = new List<Effect>();
+			effects.Add(new Effect(this.GameController, "Gain 1 {Aether}", this.GainAetherResponse, null));
+			effects.Add(new Effect(this.GameController, "Preserve durability", this.DoNothingResponse, null));
+			IEnumerator activate = this.GameController.ActivateSelectEffect(this, effects, null, null, null);
 			this.GameController.ExhaustCoroutine(activate);
 			yield return this.GameController.StartCoroutine(activate);
 			yield break;
