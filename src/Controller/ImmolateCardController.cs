@@ -15,7 +15,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 		{
 			// Fires after damage, and only when more than 0 is dealt to the mage who owns this
 			// spell's breach. With no owner breach the condition is false and nothing happens.
-			AddTrigger<DealDamageAction>((DealDamageAction dd) => this.OwnerBreachController != null && dd.DamageTarget == this.OwnerBreachController.OwnerMageController && dd.Amount > 0, new Func<DealDamageAction, IEnumerator>(this.GainChargeResponse), TriggerTiming.After, TriggerPriority.Standard, false);
+			AddTrigger<DealDamageAction>((DealDamageAction dd) => this.OwnerBreachController != null && dd.DamageTarget == this.OwnerBreachController.OwnerMageController && dd.Amount > 0, this.GainChargeResponse, TriggerTiming.After, TriggerPriority.Standard, false);
 		}
 
 		public IEnumerator GainChargeResponse(DealDamageAction dd)
