@@ -20,13 +20,13 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			yield return this.GameController.StartCoroutine(adjust);
 			// Takes the top card of each mage's discard pile. A mage with an empty discard gives
 			// null and is dropped.
-			IEnumerable<CardController> enumerable = from m in this.MageControllers
-													 select m.Discard.TopCard into cc
-													 where cc != null
-													 select cc;
+			IEnumerable<CardController> discardTopCards = from m in this.MageControllers
+														  select m.Discard.TopCard into cc
+														  where cc != null
+														  select cc;
 			// Candidates are the owner's hand plus those tops. Union drops any duplicates.
-			IEnumerable<CardController> cardsToConsider = this.OwnerMageController.Hand.CardControllers.Union(enumerable);
-			adjust = this.GameController.ActivateDestroyCards(this, cardsToConsider, this.DecisionMakers, null, true, true, new int?(1));
+			IEnumerable<CardController> cardsToConsider = this.OwnerMageController.Hand.CardControllers.Union(discardTopCards);
+			adjust = this.GameController.ActivateDestroyCards(this, cardsToConsider, this.DecisionMakers, null, true, true, 1);
 			this.GameController.ExhaustCoroutine(adjust);
 			yield return this.GameController.StartCoroutine(adjust);
 			yield break;
