@@ -19,7 +19,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			IEnumerator gain = this.GameController.DoAction(gainAether, true, true);
 			this.GameController.ExhaustCoroutine(gain);
 			yield return this.GameController.StartCoroutine(gain);
-			gainAether = this.GameController.GainAether(this, this.OwnerMageController, 1, new AetherType?(AetherType.Vortex));
+			gainAether = this.GameController.GainAether(this, this.OwnerMageController, 1, AetherType.Vortex);
 			gain = this.GameController.DoAction(gainAether, true, true);
 			this.GameController.ExhaustCoroutine(gain);
 			yield return this.GameController.StartCoroutine(gain);
