@@ -43,7 +43,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 TurnTakerWithMostReason.PreppedSpells,
                 true,
                 c => c.IsPlayerCard && c.ToPlayerCard().IsSpell && !IsSpellAligned(c.ToPlayerCard().ToSpell(), WaywardOne));
-            MageController mageWithFewest;
+            MageController mageWithMost;
 
             if (mages.Count() > 1)
             {
@@ -57,29 +57,29 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                     3);
                 GameController.ExhaustCoroutine(coroutine);
                 yield return GameController.StartCoroutine(coroutine);
-                mageWithFewest = GetSelectedMage(storedResults);
+                mageWithMost = GetSelectedMage(storedResults);
             }
             else
             {
-                mageWithFewest = mages.FirstOrDefault();
+                mageWithMost = mages.FirstOrDefault();
             }
 
             // The chosen mage suffers 3 damage, then discards 2 cards. The filter limits the
             // discards to cards in that mage's own hand.
-            if (mageWithFewest != null)
+            if (mageWithMost != null)
             {
                 var coroutine = GameController.DealDamage(
                     this,
                     this,
                     3,
-                    mageWithFewest
+                    mageWithMost
                 );
                 GameController.ExhaustCoroutine(coroutine);
                 yield return GameController.StartCoroutine(coroutine);
 
                 coroutine = GameController.SelectAndDiscardCards(
                     this,
-                    c => c.OwnerLocationController == mageWithFewest.Hand,
+                    c => c.OwnerLocationController == mageWithMost.Hand,
                     null,
                     2
                 );
