@@ -44,8 +44,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                     yield return GameController.StartCoroutine(coroutine);
                 }
                 // The deck is shuffled even when the discard was empty.
-                GameAction action2 = GameController.ShuffleCards(this, selected.Deck);
-                coroutine = GameController.DoAction(action2);
+                GameAction shuffleAction = GameController.ShuffleCards(this, selected.Deck);
+                coroutine = GameController.DoAction(shuffleAction);
                 GameController.ExhaustCoroutine(coroutine);
                 yield return GameController.StartCoroutine(coroutine);
                 for (int i = 0; i < 4; i++)
@@ -54,8 +54,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                     // fewer than 4 cards, the remaining passes do nothing.
                     if (selected.Deck.TopCard != null)
                     {
-                        GameAction action3 = GameController.DestroyCard(this, selected.Deck.TopCard, selected);
-                        coroutine = GameController.DoAction(action3);
+                        GameAction destroyAction = GameController.DestroyCard(this, selected.Deck.TopCard, selected);
+                        coroutine = GameController.DoAction(destroyAction);
                         GameController.ExhaustCoroutine(coroutine);
                         yield return GameController.StartCoroutine(coroutine);
                     }
@@ -63,12 +63,12 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             }
             // Both unleashes happen whether or not a mage was selected or any cards were
             // destroyed.
-            GameAction action4 = GameController.Unleash(this);
-            coroutine = GameController.DoAction(action4);
+            GameAction unleashAction = GameController.Unleash(this);
+            coroutine = GameController.DoAction(unleashAction);
             GameController.ExhaustCoroutine(coroutine);
             yield return GameController.StartCoroutine(coroutine);
-            action4 = GameController.Unleash(this);
-            coroutine = GameController.DoAction(action4);
+            unleashAction = GameController.Unleash(this);
+            coroutine = GameController.DoAction(unleashAction);
             GameController.ExhaustCoroutine(coroutine);
             yield return GameController.StartCoroutine(coroutine);
         }
