@@ -47,15 +47,15 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 mages = this.GameController.GetMageWithMostOrLeast(TurnTakerWithMostReason.Cards, true, cc => cc.OwnerLocationController.IsHand).ToList();
             }
 
-            var storedResults1 = new List<SelectTurnTakerActivation>();
+            var storedResults = new List<SelectTurnTakerActivation>();
             
             // Exactly one mage is selected, and that choice is stored so the same mage receives
             // the jades.
-            var coroutine = this.GameController.SelectTurnTakersAndDoAction(this, mages.Cast<TurnTakerController>().ToList(), tt => this.GameController.SelectAndDiscardCardsFromHand(this, tt.ToMage(), null, 3, null, false), SelectTurnTakerReason.DiscardCards, storedResults1, 1);
+            var coroutine = this.GameController.SelectTurnTakersAndDoAction(this, mages.Cast<TurnTakerController>().ToList(), tt => this.GameController.SelectAndDiscardCardsFromHand(this, tt.ToMage(), null, 3, null, false), SelectTurnTakerReason.DiscardCards, storedResults, 1);
             this.GameController.ExhaustCoroutine(coroutine);
             yield return this.GameController.StartCoroutine(coroutine);
 
-            MageController mage = this.GetSelectedMage(storedResults1);
+            MageController mage = this.GetSelectedMage(storedResults);
 
             // If no mage was selected, no jades are gained.
             if (mage != null)
