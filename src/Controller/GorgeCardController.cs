@@ -53,9 +53,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 			}
 
 			// This runs whether or not a gem was devoured.
-			var routine2 = this.GameController.SelectTargetAndDealDamage(this,this, 2, targetCriteria: (DamageTargetController dtc) => dtc.IsMage);
-			this.GameController.ExhaustCoroutine(routine2);
-			yield return this.GameController.StartCoroutine(routine2);
+			var damageRoutine = this.GameController.SelectTargetAndDealDamage(this,this, 2, targetCriteria: (DamageTargetController dtc) => dtc.IsMage);
+			this.GameController.ExhaustCoroutine(damageRoutine);
+			yield return this.GameController.StartCoroutine(damageRoutine);
 		}
 	}
 }

@@ -30,9 +30,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
 			// Tokens are read after all three unleashes have resolved, so any tokens they added
 			// raise the number of discards.
-			var routine2 = this.GameController.SelectAndDiscardCards(this, (CardController cc) => cc.OwnerLocationController.IsHand, null, this.NemesisController.Tokens);
-			this.GameController.ExhaustCoroutine(routine2);
-			yield return this.GameController.StartCoroutine(routine2);
+			var discardRoutine = this.GameController.SelectAndDiscardCards(this, (CardController cc) => cc.OwnerLocationController.IsHand, null, this.NemesisController.Tokens);
+			this.GameController.ExhaustCoroutine(discardRoutine);
+			yield return this.GameController.StartCoroutine(discardRoutine);
 
 		}
 	}
