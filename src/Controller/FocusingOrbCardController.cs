@@ -26,9 +26,9 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             // always exists.
             Effect destroy = new Effect(GameController, "Destroy this. Gravehold gains 3 life", GraveholdResponse,
                 () => GraveholdController.Life.HasValueLessThanOrEqualTo(GraveholdController.MaxLife.Value - 3) || !canFocus());
-            IEnumerator destroyCoroutine = GameController.ActivateSelectEffect(this, new Effect[] { focus, destroy});
-            GameController.ExhaustCoroutine(destroyCoroutine);
-            yield return GameController.StartCoroutine(destroyCoroutine);
+            IEnumerator selectCoroutine = GameController.ActivateSelectEffect(this, new Effect[] { focus, destroy});
+            GameController.ExhaustCoroutine(selectCoroutine);
+            yield return GameController.StartCoroutine(selectCoroutine);
         }
 
         private IEnumerator FocusResponse()
