@@ -102,8 +102,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 GameController.AssessCardKnowledge(null, this, this.TurnOrderDeck.ToEnumerable().ToList());
                 // Returns the revealed card to the turn order deck with the ReturnOrReplaceCard
                 // reason.
-                var replaceCoroutine = this.GameController.MoveCard(this, turnOrderCard, this.TurnOrderDeck, MoveCardReason.ReturnOrReplaceCard);
-                revealCoroutine = this.GameController.DoAction(replaceCoroutine);
+                var replaceAction = this.GameController.MoveCard(this, turnOrderCard, this.TurnOrderDeck, MoveCardReason.ReturnOrReplaceCard);
+                revealCoroutine = this.GameController.DoAction(replaceAction);
                 this.GameController.ExhaustCoroutine(revealCoroutine);
                 yield return this.GameController.StartCoroutine(revealCoroutine);
             }
@@ -154,8 +154,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             if (revealedCards.Any())
             {
                 var card = revealedCards.First();
-                var replaceCoroutine = this.GameController.MoveCard(this, card, this.TurnOrderDeck, MoveCardReason.ReturnOrReplaceCard);
-                var revealCoroutine = this.GameController.DoAction(replaceCoroutine);
+                var replaceAction = this.GameController.MoveCard(this, card, this.TurnOrderDeck, MoveCardReason.ReturnOrReplaceCard);
+                var revealCoroutine = this.GameController.DoAction(replaceAction);
                 this.GameController.ExhaustCoroutine(revealCoroutine);
                 yield return this.GameController.StartCoroutine(revealCoroutine);
             }
