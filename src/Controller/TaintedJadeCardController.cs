@@ -33,17 +33,17 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             }
 
             //Attributes Destroy Damages to the source of the Destroy Card action
-            IEnumerator coroutine4 = this.GameController.DealDamage(this, this, 1, damageSource, null, null, null);
-            this.GameController.ExhaustCoroutine(coroutine4);
-            yield return this.GameController.StartCoroutine(coroutine4);
+            IEnumerator coroutine = this.GameController.DealDamage(this, this, 1, damageSource, null, null, null);
+            this.GameController.ExhaustCoroutine(coroutine);
+            yield return this.GameController.StartCoroutine(coroutine);
         }
 
         public override IEnumerator Play()
 		{
-			Effect gainEffect = new Effect(this.GameController, "Gain 2 {Aether}. Suffer 1 damage", new Func<IEnumerator>(this.GainAetherResponse));
+			Effect gainEffect = new Effect(this.GameController, "Gain 2 {Aether}. Suffer 1 damage", this.GainAetherResponse);
 			// Offered only when the owner holds at least 2 unrestricted aether, the amount the
 			// destroy option spends.
-			Effect destroyEffect = new Effect(this.GameController, "Spend 2 {Aether} to destroy this", new Func<IEnumerator>(this.DestroyResponse), (() => this.OwnerMageController.AetherUnrestricted >= 2));
+			Effect destroyEffect = new Effect(this.GameController, "Spend 2 {Aether} to destroy this", this.DestroyResponse, (() => this.OwnerMageController.AetherUnrestricted >= 2));
 
 			IEnumerator coroutine = this.GameController.ActivateSelectEffect(this, new Effect[] { gainEffect, destroyEffect });
 			this.GameController.ExhaustCoroutine(coroutine);
