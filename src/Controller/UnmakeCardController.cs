@@ -33,9 +33,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 where ttc.Deck.NumberOfCards + ttc.Discard.NumberOfCards >= 3
                 select ttc).ToList<TurnTakerController>();
 
-            SelectTurnTakerReason reason = SelectTurnTakerReason.DestroyCards;
-            coroutine = GameController.SelectTurnTakersAndDoAction(this, targets, new Func<TurnTakerController, IEnumerator>(DestroyDamageResponse),
-                reason, null, 1, null, false, true, new int?(3));
+            coroutine = GameController.SelectTurnTakersAndDoAction(this, targets, DestroyDamageResponse,
+                SelectTurnTakerReason.DestroyCards, null, 1, null, false, true, 3);
             GameController.ExhaustCoroutine(coroutine);
             yield return GameController.StartCoroutine(coroutine);
         }
@@ -63,8 +62,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 // skipped and the loop goes on.
                 if (cc != null)
                 {
-                    GameAction action2 = GameController.DestroyCard(this, cc, ttc);
-                    IEnumerator coroutine = GameController.DoAction(action2);
+                    GameAction destroyAction = GameController.DestroyCard(this, cc, ttc);
+                    IEnumerator coroutine = GameController.DoAction(destroyAction);
                     GameController.ExhaustCoroutine(coroutine);
                     yield return GameController.StartCoroutine(coroutine);
                 }
