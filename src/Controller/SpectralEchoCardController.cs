@@ -33,8 +33,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                     CardController selectedCard = GetSelectedCard(storedResults);
                     // The destroy is credited to this card's current mage rather than the mage
                     // passed in.
-                    GameAction gainAether = GameController.DestroyCard(this, selectedCard, MageController);
-                    selectCoroutine = GameController.DoAction(gainAether);
+                    GameAction destroyAction = GameController.DestroyCard(this, selectedCard, MageController);
+                    selectCoroutine = GameController.DoAction(destroyAction);
                     GameController.ExhaustCoroutine(selectCoroutine);
                     yield return GameController.StartCoroutine(selectCoroutine);
                 }
