@@ -21,12 +21,12 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         public override IEnumerator PersistentEffect()
         {
-            var effects = new Effect(this.GameController, $"Gravehold suffers 3 damage", (() => GraveholdResponse()), null);
+            var graveholdDamage = new Effect(this.GameController, $"Gravehold suffers 3 damage", (() => GraveholdResponse()), null);
 
             var unleash = new Effect(this.GameController, $"Unleash twice", (() => UnleashResponse()), null);
 
             // Neither option has an availability check, so both are always offered.
-            var routine = this.GameController.ActivateSelectEffect(this, new Effect[] { effects, unleash});
+            var routine = this.GameController.ActivateSelectEffect(this, new Effect[] { graveholdDamage, unleash});
             this.GameController.ExhaustCoroutine(routine);
             yield return this.GameController.StartCoroutine(routine);
 
