@@ -42,8 +42,8 @@ namespace Handelabra.AeonsEnd.Engine.Controller
         {
             // Read when the damage is dealt, so breaches opened earlier in the turn count. With 3
             // opened breaches, a 2-damage hit becomes 5.
-            int number = this.MageController.NumberOfOpenedBreaches;
-            GameAction action = GameController.AdjustDamageAmount(this, dd, number);
+            int openedBreaches = this.MageController.NumberOfOpenedBreaches;
+            GameAction action = GameController.AdjustDamageAmount(this, dd, openedBreaches);
             IEnumerator coroutine = GameController.DoAction(action);
             // The adjustment runs to completion here before the outer coroutine yields, so later
             // steps see the adjusted amount.
