@@ -64,7 +64,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 yield return GameController.StartCoroutine(coroutine2);
             }
 
-            var storedResults = new List<SelectEffectActivation>();
+            var activations = new List<SelectEffectActivation>();
             foreach (CardController topCard in topCards)
             {
                 // The return destination comes from GetDeck, so corruptions go back to their
@@ -79,10 +79,10 @@ namespace Handelabra.AeonsEnd.Engine.Controller
                 // otherwise aboutTheseMages stays null.
                 if (topCardTurnTakerController.IsMage)
                     aboutTheseMages = topCardTurnTakerController.ToMage().ToEnumerable();
-                storedResults.Add(new SelectEffectActivation(GameController, this, aboutTheseMages, effects, cardsToSelect));
+                activations.Add(new SelectEffectActivation(GameController, this, aboutTheseMages, effects, cardsToSelect));
             }
             // All return-or-discard choices are resolved as a single exclusive activation.
-            IEnumerator coroutine = GameController.ActivateExclusive(this, storedResults);
+            IEnumerator coroutine = GameController.ActivateExclusive(this, activations);
             GameController.ExhaustCoroutine(coroutine);
             yield return GameController.StartCoroutine(coroutine);
 
