@@ -54,7 +54,7 @@ namespace Handelabra.AeonsEnd.Engine.Controller
 
         private IEnumerator ResetDamagePreventionTurnIndexResponse(ChangeStateAction action)
         {
-            DamagePreventionTurnIndex = default(int?);
+            DamagePreventionTurnIndex = null;
             // The prevented-damage total is zeroed along with the turn index, so it only counts
             // the current turn.
             SetPropertyInt("DamagePreventedThisTurn", 0);

@@ -180,11 +180,11 @@ namespace Handelabra.AeonsEnd.Engine.Controller
             yield return this.GameController.StartCoroutine(setAlignmentCoroutine);
 
             // If any mage has an aligned spell available to discard, suggest that.
-            Func<IEnumerator> discardAlignedSpellResponse = new Func<IEnumerator>(() => DiscardSpellResponse());
-            Func<IEnumerator> damageResponse = new Func<IEnumerator>(() => this.GameController.DealDamage(this, this, 3, this.GraveholdController));
+            Func<IEnumerator> discardAlignedSpellResponse = () => DiscardSpellResponse();
+            Func<IEnumerator> damageResponse = () => this.GameController.DealDamage(this, this, 3, this.GraveholdController);
             // The discard option is only available while some mage has a prepped spell aligned
             // with the nemesis; otherwise only the damage can be picked.
-            Func<bool> discardAlignedSpellValidation = new Func<bool>(() => this.MageControllers.Any(m => m.PreppedSpellPlayerCardControllers.Any(s => this.IsSpellAligned(s, this))));
+            Func<bool> discardAlignedSpellValidation = () => this.MageControllers.Any(m => m.PreppedSpellPlayerCardControllers.Any(s => this.IsSpellAligned(s, this)));
 
             Effect discardAlignedSpell = new Effect(base.GameController, "Discard an aligned spell", discardAlignedSpellResponse, discardAlignedSpellValidation);
             Effect damageResponseEffect = new Effect(base.GameController, "Gravehold suffers 3 damage", damageResponse);
